@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// All behaviour comes from DialogsParent.
+/// </summary>
+public class FBloginDialog : DialogsParent {
+}

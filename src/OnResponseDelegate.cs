@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// The payload's type is up to each request.
+/// </summary>
+public delegate void OnResponseDelegate(System.Object data);

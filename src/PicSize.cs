@@ -1,0 +1,9 @@
+/// <summary>
+/// Requested picture size.
+/// </summary>
+public enum PicSize {
+	Square,
+	Small,
+	Normal,
+	Large
+}
