@@ -7,5 +7,6 @@ public enum AnimalName {
     monkey,
     hippo,
     tiger,
-    elephant
+    elephant,
+    none
 }

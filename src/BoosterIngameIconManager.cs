@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-public enum Boosters {boomerang=0, parachute=1, fish=2, antiice=3, scissors=4};
 
 public class BoosterIngameIconManager : MonoBehaviour {
 	

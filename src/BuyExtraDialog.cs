@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Extensions;
 
 /// <summary>
 /// Purchase dialog for coins, cash or lives; buyType picks which catalogue fills the boxes and

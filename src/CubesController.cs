@@ -12,6 +12,7 @@ using UnityEngine;
 public class CubesController : MonoBehaviour
 {
     private static CubesController instance;
+    public int fieldWidthCubes = 12;
     /// <summary>
     /// Cubes are only ever appended, so an index into this list stays valid for the whole level and
     /// is stored as the cube's originalId.

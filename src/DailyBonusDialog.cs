@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Extensions;
 
 /// <summary>
 /// Shows the consecutive-day login bonus and friend bonus, counts them up, then awards coins and,

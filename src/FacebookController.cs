@@ -377,7 +377,7 @@ public class FacebookController : MonoBehaviour
                 // Finish set up user data > Call event 'OnUserAuthenticated'
                 if (OnUserAuthenticated != null)
                 {
-                    OnUserAuthenticated(null, null);
+                    OnUserAuthenticated();
                 }
             }
         }

@@ -143,6 +143,16 @@ public class GameController : MonoBehaviour
 				screenHeight = root.manualHeight;
 				break;
 			}
+			// Layouts are made for a 320 high screen with 27 unit cubes: pixelSize is one screen
+			// pixel in UI units, and dialogsMulty (multy / dialogsResolution * pixelSize) comes to
+			// screenHeight / 320.
+			if(!multyInited) {
+				pixelSize = atlasPixelSize = (float)screenHeight / Screen.height;
+				startMulty = Screen.height / 320f;
+				multy = startMulty * dialogsResolution;
+				cubeSize = Mathf.RoundToInt(27 * dialogsMulty);
+				multyInited = true;
+			}
 		}
 	}
 	

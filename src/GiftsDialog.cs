@@ -2,9 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using RALRERIA.OAPI;
-using RALRERIA.OAPI.Core;
-using RALRERIA.OAPI.Subsystems;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

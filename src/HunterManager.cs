@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Diagnostics;
-using com.ootii.Messages;
 using System;
 using Prime31;
 using System.Collections.Generic;

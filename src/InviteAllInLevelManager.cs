@@ -1,5 +1,4 @@
 using UnityEngine;
-using com.garmerel.unisensAB.core;
 
 /// <summary>
 /// Opens the friend picker with everyone preselected when the user is logged into Facebook,

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 
 using Amf;
-using RemObjects.SimpleAMF;
-using Ionic.Zlib;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;
 

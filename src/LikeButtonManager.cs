@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using com.garmerel.foe.gameio;
 
 /// <summary>
 /// Opens the game's Facebook page built from the configured page id.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using com.garmerel.unisensAB.core;
 
 /// <summary>
 /// Top panel lives display: shows count, a refill countdown when below max, or the unlimited-lives

@@ -1,6 +1,4 @@
 using Amf;
-using RemObjects.SimpleAMF;
-using Ionic.Zlib;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Xml.Serialization;
 

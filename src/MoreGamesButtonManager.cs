@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using com.garmerel.foe.gameio;
 
 public class MoreGamesButtonManager : MonoBehaviour {
 

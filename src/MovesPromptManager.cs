@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using com.garmerel.unisensAB.core;
 
 /// <summary>
 /// In-game prompt for buying extra moves, showing the move count and booster cash price.

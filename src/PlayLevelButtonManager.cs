@@ -1,6 +1,4 @@
 using UnityEngine;
-using com.garmerel.unisensAB.core;
-using com.garmerel.foe.gui;
 
 public class PlayLevelButtonManager : MonoBehaviour {
 	public LevelDialog levelDialog;

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using com.garmerel.unisensAB.core;
-using com.garmerel.foe.gui;
 
 public class PlayerLineButtonManager : MonoBehaviour {
 

@@ -1,5 +1,4 @@
 using UnityEngine;
-using  com.garmerel.foe.gameio;
 /// <summary>
 /// Opens the privacy page in the system browser.
 /// </summary>

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Amf;
-using TelrerixFramework.rest;
 
 /// <summary>
 /// Singleton that loads the store catalogue, starts Google Play purchases and passes each one to

@@ -3,8 +3,6 @@ using UnityEngine;
 using System.Collections.Generic;
 
 using Amf;
-using TelrerixFramework.rest;
-using TelrerixFramework.rest.responce;
 
 /// <summary>
 /// Singleton holding the player's profile and social login state, filled from server AMF data. The
@@ -175,7 +173,7 @@ public class UserController : MonoBehaviour {
             // A listener's exception is logged and swallowed. The profile is fully assigned by
             // this point.
             try {
-                OnUserDataUpdate(this, new EventArgs());
+                OnUserDataUpdate();
             } catch (Exception e) {
                 Debug.LogWarning("[UserController] [FillData] OnUserDataUpdate Exception: " + e.Message);
             }
@@ -213,7 +211,7 @@ public class UserController : MonoBehaviour {
 
         if (OnMaxLevelUpdate != null) {
             try {
-                OnMaxLevelUpdate(this, new EventArgs());
+                OnMaxLevelUpdate();
             } catch (Exception e) {
                 Debug.LogWarning("UpdateMaxLevel Exception: " + e.Message);
             }
