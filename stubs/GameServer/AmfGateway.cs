@@ -50,6 +50,7 @@ namespace GameServerStub
 					lock (sync)
 					{
 						result = Call(Identify(header), target, list.Cast<object>().Select(Unwrap).ToList(), Clock());
+						SaveState();
 					}
 				}
 				catch (Exception e)

@@ -1,6 +1,7 @@
 // Stands in for the game's server (a game's server is not rebuilt): a plain HTTP server on 127.0.0.1
 // that answers the REST calls under /api/game/, the AMF gateway (AmfGateway.cs) and resources (blank
-// images), with players kept in memory and game data from gamedata.json.
+// images), with players kept in memory (and, when StateFile is set, in that file between runs) and game
+// data from gamedata.json.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +10,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web;
@@ -31,6 +33,15 @@ namespace GameServerStub
 
 		/// <summary>"http://127.0.0.1:port" once started.</summary>
 		public string Origin { get; private set; }
+
+		/// <summary>A JSON file of the players: loaded at Start, written after each request; null keeps them in memory only.</summary>
+		public string StateFile { get; set; }
+
+		static readonly JsonSerializerOptions StateOptions = new JsonSerializerOptions
+		{
+			IncludeFields = true,
+			PreferredObjectCreationHandling = JsonObjectCreationHandling.Populate,
+		};
 
 		/// <summary>The server's time (UTC) for the lives clock and daily visits; tests may replace it.</summary>
 		public Func<DateTime> Clock = () => DateTime.UtcNow;
@@ -58,6 +69,14 @@ namespace GameServerStub
 		/// <summary>Listens on a free loopback port and returns the origin.</summary>
 		public string Start()
 		{
+			if (StateFile != null && File.Exists(StateFile))
+				foreach (PlayerState player in JsonSerializer.Deserialize<List<PlayerState>>(File.ReadAllText(StateFile), StateOptions))
+				{
+					byUserId[player.UserId] = player;
+					if (player.DeviceId != null) byDevice[player.DeviceId] = player;
+					if (player.FbId != null) byFbId[player.FbId] = player;
+					lastUserId = Math.Max(lastUserId, int.Parse(player.UserId));
+				}
 			var probe = new TcpListener(IPAddress.Loopback, 0);
 			probe.Start();
 			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -73,6 +92,13 @@ namespace GameServerStub
 		public void Stop()
 		{
 			listener.Close();
+		}
+
+		/// <summary>Called under sync after each request.</summary>
+		void SaveState()
+		{
+			if (StateFile != null)
+				File.WriteAllText(StateFile, JsonSerializer.Serialize(new List<PlayerState>(byUserId.Values), StateOptions));
 		}
 
 		/// <summary>A player by server id, device id or Facebook id, or null.</summary>
@@ -190,6 +216,7 @@ namespace GameServerStub
 						Reply(context, 404, "text/plain", Encoding.UTF8.GetBytes("Not Found"));
 						return;
 				}
+				SaveState();
 			}
 			Reply(context, 200, "application/json; charset=utf-8", Encoding.UTF8.GetBytes(json));
 		}

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
+using System.Text.Json.Serialization;
 using Amf;
 
 namespace GameServerStub
@@ -36,6 +37,12 @@ namespace GameServerStub
 
 		public DateTime? LastVisit;
 		public int Consecutive;
+
+		/// <summary>For GameServer.StateFile.</summary>
+		[JsonConstructor]
+		PlayerState()
+		{
+		}
 
 		public PlayerState(string userId, JsonElement start)
 		{

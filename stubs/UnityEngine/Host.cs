@@ -300,6 +300,7 @@ namespace UnityEngine
 			loadedLevel = 0;
 			CurrentScene = null;
 			Random.Reseed();
+			scenes.Clear();
 			PlayerPrefs.Drop();
 			Resources.Clear();
 			Screen.Clear();

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameServerStub;
+using UnityEngine;
+using Xunit;
+
+// The start-up jobs through the program as it runs: the scene tables from start/, the stand-in
+// server in-process and the frame loop.
+public class StartJobsTests : IDisposable
+{
+	readonly GameServer server = new GameServer();
+	readonly string data = Path.Combine(Path.GetTempPath(), "start-jobs-" + Guid.NewGuid().ToString("N"));
+	DateTime now = new DateTime(2025, 3, 1, 12, 0, 0, DateTimeKind.Utc);
+
+	public StartJobsTests()
+	{
+		server.Clock = () => now;
+	}
+
+	public void Dispose()
+	{
+		server.Stop();
+		Host.Reset();
+		Environment.SetEnvironmentVariable("UNITY_WWW_ORIGIN", null);
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
+		if (Directory.Exists(data)) Directory.Delete(data, true);
+	}
+
+	static bool Opened(string dialog)
+	{
+		return GameObject.Find("DialogsController") != null && DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
+	}
+
+	static bool LevelStarted()
+	{
+		return GameObject.Find("GameLevelController") != null && GameLevelController.Instance.inited;
+	}
+
+	// Starts a run and waits for the sign-in choice, noting the first loader's progress on the way.
+	List<int> StartToSignInChoice()
+	{
+		Session.Start(server.Origin ?? server.Start(), data);
+		var progress = new List<int>();
+		Assert.True(Host.RunUntil(() =>
+		{
+			LoaderCapsuleManager capsule = GameController.Instance.firstLoader == null ? null : GameController.Instance.firstLoader.loadingCapsule;
+			if (capsule != null && (progress.Count == 0 || progress.Last() != capsule.currentScore)) progress.Add(capsule.currentScore);
+			return Opened("GametypeDialog");
+		}, 10f));
+		return progress;
+	}
+
+	// Taps the guest button once the sign-in choice takes taps.
+	static void PlayAsGuest()
+	{
+		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GametypeDialog>()[0].dialogClickAllowed, 2f));
+		Assert.True(Session.Tap("GuestButton"));
+	}
+
+	[Fact]
+	public void FirstStartChecksTheConnectionAndOffersTheSignInChoice()
+	{
+		List<int> progress = StartToSignInChoice();
+
+		Assert.True(GameController.Instance.internetConnected);
+		Assert.Equal(new[] { 0, 20 }, progress);
+		Assert.Contains("GuestButton", Session.Tappable());
+		Assert.Contains("FacebookButton", Session.Tappable());
+	}
+
+	[Fact]
+	public void NewGuestLoadsTheGameAndStartsLevelOneWithItsTutorialForALife()
+	{
+		StartToSignInChoice();
+		PlayAsGuest();
+
+		Assert.True(Host.RunUntil(LevelStarted, 15f));
+		Assert.Equal(1, GameLevelController.Instance.levelId);
+		Assert.Equal(12, GameController.Instance.levels.Count);
+		Assert.Equal(2, GameController.Instance.locations.Count);
+		Assert.True(GameController.Instance.boosters.ContainsKey("colorbomb"));
+		Assert.Equal(100, Config.score_perMove);
+		Assert.Equal(500, UserController.Instance.Coins);
+		Assert.Equal(20, GameLevelController.Instance.movesLeft);
+		Assert.True(GameLevelController.Instance.pausedByTutorial);
+		Assert.Contains("TutorialCircle", Session.Tappable());
+		Assert.Equal(4, UserController.Instance.lives);
+		Assert.Equal(4, server.FindPlayer(SystemInfo.deviceUniqueIdentifier).Lives);
+	}
+
+	[Fact]
+	public void ReturningGuestPastLevelOneReachesTheMapWithIconsCountersAndTheDailyBonus()
+	{
+		// First run: a new guest reaches level 1, cleared through the game's own save call (as FinishLevel makes it).
+		StartToSignInChoice();
+		PlayAsGuest();
+		Assert.True(Host.RunUntil(LevelStarted, 15f));
+		ServerController.Instance.SaveLevelResults(1, 1500, 3, true, 30, 0);
+		Host.Run(1f);
+		Host.Quit();
+		Assert.Equal(2, server.FindPlayer(SystemInfo.deviceUniqueIdentifier).MaxLevel);
+
+		// Next day, second run with the same data folder.
+		now = now.AddDays(1);
+		StartToSignInChoice();
+		PlayAsGuest();
+		Assert.True(Host.RunUntil(() => Opened("DailyBonusDialog"), 20f));
+
+		Assert.Equal("map", GameController.Instance.sceneName);
+		LevelIconManager[] icons = UnityEngine.Object.FindObjectsOfType<LevelIconManager>();
+		Assert.Equal(new[] { 1, 2 }, icons.Select(icon => icon.levelID).OrderBy(id => id));
+		Assert.Equal("530", GameController.Instance.coinsButton.label.text);
+		Assert.Equal("5/5", GameController.Instance.lives.counter.text);   // refilled over the day
+	}
+
+	[Fact]
+	public void ConnectionProblemOffersARestartFromStart()
+	{
+		server.Start();
+		server.Stop();
+		Session.Start(server.Origin, data);
+		Assert.True(Host.RunUntil(() => Opened("ConnectionProblemDialog"), 15f));
+		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<ConnectionProblemDialog>()[0].dialogClickAllowed, 2f));
+
+		// The server is back (on a new port); the dialog's button starts the game again.
+		var loaded = new List<string>();
+		Action<string> onLoad = loaded.Add;
+		Host.SceneLoaded += onLoad;
+		var back = new GameServer();
+		try
+		{
+			Environment.SetEnvironmentVariable("UNITY_WWW_ORIGIN", back.Start());
+			Assert.True(Session.Tap("RetryButton"));
+			Assert.True(Host.RunUntil(() => Opened("GametypeDialog"), 15f));
+		}
+		finally
+		{
+			Host.SceneLoaded -= onLoad;
+			back.Stop();
+		}
+		Assert.Equal(new[] { "Start" }, loaded);
+	}
+}
