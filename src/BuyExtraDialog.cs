@@ -221,7 +221,8 @@ public class BuyExtraDialog : DialogsParent
             return;
 
 		isBuyer = true;
-        GameLevelController.Instance.isBuyer = true;
+        if(GameController.Instance.sceneName == "level")
+            GameLevelController.Instance.isBuyer = true;
 
         // The highest checked checkbox wins; tmp_i is its index plus one, and 0 means none is
         // checked.

@@ -673,8 +673,6 @@ public class CubesController : MonoBehaviour
         int scoredBonuses = 0;
         for (int i = 0; i < toKill.Length; i++)
         {
-            // kill boxes
-            GetCubeByField(toKill[i]).boxManager.KillBox("touch", false);
             // Cubes with a special such as ice or net are hit but do not score.
             if (GetCubeByField(toKill[i]).special == CubeSpecial.none)
             {
@@ -684,6 +682,8 @@ public class CubesController : MonoBehaviour
                     scoredBonuses++;
                 }
             }
+            // kill boxes
+            GetCubeByField(toKill[i]).boxManager.KillBox("touch", false);
         }
 
         AddScores(scored, scoredBonuses);
@@ -2486,7 +2486,7 @@ public class CubesController : MonoBehaviour
         int fullRows = (int)Mathf.Floor(cubesOnField.Count / 12);
         int startIndex = fullRows * 12 - 1;
         // Covers the bottom bomb_effect_rows rows only.
-        int minIndex = startIndex - (Config.bomb_effect_rows - 1) * 12;
+        int minIndex = startIndex - Config.bomb_effect_rows * 12 + 1;
 
         if (minIndex < 0)
         {

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Base of the dialogs DialogsController shows. Show sends InitPosition and InitDialog, its open
 /// tween ends in DialogOpened, and the close tween (or CloseImmediately) ends in DialogClosed,
 /// which hides the dialog, puts it back where InitPosition found it and resets it. Clicks are
-/// refused from InitDialog until the dialog has opened.
+/// refused from Show until the dialog has opened.
 /// </summary>
 public class DialogsParent : MonoBehaviour {
 	
@@ -17,11 +17,10 @@ public class DialogsParent : MonoBehaviour {
 	public virtual void InitPosition() {
 		// Sent by Show before the dialog is moved off screen, so this is its resting position.
 		defaultLocalPosition = transform.localPosition;
+		dialogClickAllowed = false;
 	}
 	
 	public virtual void InitDialog() {
-		dialogClickAllowed = false;
-		
 		// Screen fitting multiplies sizes in place, so it runs on the first opening only.
 		if (!sizeInited) {
 			sizeInited = true;

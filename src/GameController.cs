@@ -867,7 +867,7 @@ public class GameController : MonoBehaviour
 		if(UserController.Instance.unlimTimeLeft > 0) {
 			return;
 		}
-		int secondsToFull = Mathf.RoundToInt(UserController.Instance.lifeTimeDelta - UserController.Instance.lifeTimeLeft);
+		int secondsToFull = Mathf.RoundToInt(UserController.Instance.lifeTimeLeft);
 		if(UserController.Instance.lives + 1 < UserController.Instance.maxLives) {
 			secondsToFull += Mathf.RoundToInt((UserController.Instance.maxLives - UserController.Instance.lives - 1) * UserController.Instance.lifeTimeDelta);
 		}

@@ -170,11 +170,9 @@ public class GameLevelController : MonoBehaviour
         Instance.movesCounter.Init();
         Instance.capsule.maxScore = GameController.Instance.levels[levelId].maxScore;
 
-        // If maxScore is an int, maxScore / 100 is integer division before the multiply, e.g. 1050
-        // / 100 * 60 = 600, not 630.
-        Instance.capsule.star1 = Mathf.RoundToInt(GameController.Instance.levels[levelId].maxScore / 100 * GameController.Instance.levels[levelId].stars[0]);
-        Instance.capsule.star2 = Mathf.RoundToInt(GameController.Instance.levels[levelId].maxScore / 100 * GameController.Instance.levels[levelId].stars[1]);
-        Instance.capsule.star3 = Mathf.RoundToInt(GameController.Instance.levels[levelId].maxScore / 100 * GameController.Instance.levels[levelId].stars[2]);
+        Instance.capsule.star1 = Mathf.RoundToInt(GameController.Instance.levels[levelId].maxScore / 100f * GameController.Instance.levels[levelId].stars[0]);
+        Instance.capsule.star2 = Mathf.RoundToInt(GameController.Instance.levels[levelId].maxScore / 100f * GameController.Instance.levels[levelId].stars[1]);
+        Instance.capsule.star3 = Mathf.RoundToInt(GameController.Instance.levels[levelId].maxScore / 100f * GameController.Instance.levels[levelId].stars[2]);
 
         capsule.Init();
 

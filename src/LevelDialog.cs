@@ -237,7 +237,7 @@ public class LevelDialog : DialogsParent
 		starBombBooster.Reset();
 		// The refund is added only after the booster Reset calls, while the selected flags are
 		// read before them, since Reset presumably clears those flags.
-		UserController.Instance.Coins += coinsRollback;
+		if(!GameController.Instance.startingLevel) UserController.Instance.Coins += coinsRollback;
 		NGUITools.SetActive(arrowBoxBooster, false);
 		for(int i = 0; i < playersLines.Length; i++)
 		{

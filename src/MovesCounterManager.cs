@@ -10,7 +10,13 @@ public class MovesCounterManager : MonoBehaviour {
 	public UILabel label;
 	public MovesPromptManager movesPrompt;
 	
+	/// <summary>
+	/// At the level's start: the add-moves booster picked before the level adds its moves.
+	/// </summary>
 	public void Init() {
+		if (GameController.Instance.addMovesBoost) {
+			GameLevelController.Instance.movesLeft += Config.extra_moves_booster;
+		}
 		SetCounter(GameLevelController.Instance.movesLeft);
 	}
 	

@@ -37,7 +37,7 @@ public class SoundEffectsController : MonoBehaviour
 	/// </summary>
 	public void PlayEffect(soundEffectsTypes type, bool loop = false)
 	{
-		if (GameController.Instance.sound != 1)
+		if (PlayerPrefs.GetInt("sound", 1) != 1)
 		{
 			return;
 		}

@@ -92,6 +92,14 @@ public static class DialogPrefabs
 			d.InviteAllButton = t.Add("InviteAllButton", null, typeof(InviteAllInLevelManager), typeof(BoxCollider));
 			d.FBLoginButton.GetComponent<InviteAllInLevelManager>().levelDialog = d;
 			d.InviteAllButton.GetComponent<InviteAllInLevelManager>().levelDialog = d;
+			// The top players' rows, each with its invite / send-life button.
+			d.playersLines = t.Many<Player>("PlayerLine", null, 5, typeof(Player));
+			for (int i = 0; i < d.playersLines.Length; i++)
+			{
+				d.playersLines[i].dialog = d;
+				d.playersLines[i].button = t.Add("PlayerButton" + (i + 1), "PlayerLine" + (i + 1), typeof(PlayerLineButtonManager), typeof(BoxCollider)).GetComponent<PlayerLineButtonManager>();
+				d.playersLines[i].button.player = d.playersLines[i];
+			}
 			t.Close("CloseButton", null);
 			return t.Root;
 		});
@@ -148,9 +156,13 @@ public static class DialogPrefabs
 			d.giftSprites = t.Many<UISprite>("GiftSprite", null, n);
 			d.sendGiftButtons = t.Many<ChooseGiftButtonManager>("SendGiftButton", null, n, typeof(ChooseGiftButtonManager), typeof(BoxCollider));
 			foreach (ChooseGiftButtonManager button in d.sendGiftButtons) button.dialog = t.Root;
-			d.scrollBar = t.Add("ScrollBar", null, typeof(UIScrollBar));
+			d.scrollBar = t.Add("ScrollBar", null, typeof(UIScrollBar), typeof(UIPanel));
 			d.giftsListArea = t.Add("GiftsList", null, typeof(UIPanel));
 			d.grid = t.Add("Grid", "GiftsList", typeof(UIGrid)).GetComponent<UIGrid>();
+			// The received gift's line (a hidden template the dialog clones) with its accept / send-back button.
+			d.defGiftLine = t.Add("GiftLine", null, typeof(GiftLineManager), typeof(UIDragPanelContents)).GetComponent<GiftLineManager>();
+			t.Add("GiftLineButton", "GiftLine", typeof(GiftLineButtonManager), typeof(BoxCollider)).GetComponent<GiftLineButtonManager>().man = d.defGiftLine;
+			t["GiftLine"].SetActive(false);
 			d.noGiftsAskButton = t.Action("AskFriendsButton", null, "askfriends");
 			t.Close("CloseButton", null);
 			return t.Root;
@@ -178,9 +190,13 @@ public static class DialogPrefabs
 		{
 			Table t = new Table("SelectFriendsDialog", false, typeof(SelectFriendsDialog));
 			SelectFriendsDialog d = t.Root.GetComponent<SelectFriendsDialog>();
-			d.scrollBar = t.Add("ScrollBar", null, typeof(UIScrollBar));
+			d.scrollBar = t.Add("ScrollBar", null, typeof(UIScrollBar), typeof(UIPanel));
 			d.friendsListArea = t.Add("FriendsList", null, typeof(UIPanel));
 			d.grid = t.Add("Grid", "FriendsList", typeof(UIGrid)).GetComponent<UIGrid>();
+			// A friend's box (a template the dialog clones) with the checkbox that chooses the friend.
+			d.defFriendBox = t.Add("FriendBox", null, typeof(FriendBoxManager)).GetComponent<FriendBoxManager>();
+			d.defFriendBox.checkbox = t.Add("FriendCheckBox", "FriendBox", typeof(UICheckbox), typeof(BoxCollider)).GetComponent<UICheckbox>();
+			t["FriendBox"].SetActive(false);
 			d.selectAllCheckbox = t.Add("SelectAllCheckBox", null, typeof(UICheckbox), typeof(BoxCollider)).GetComponent<UICheckbox>();
 			t.Action("SendButton", null, "Send");
 			t.Action("SearchButton", null, "StartSearch");
@@ -210,6 +226,7 @@ public static class DialogPrefabs
 			t.Add("PrivacyButton", null, typeof(PrivacyButtonManager), typeof(BoxCollider));
 			t.Add("RateButton", null, typeof(RateButtonManager), typeof(BoxCollider));
 			t.Add("LikeButton", null, typeof(LikeButtonManager), typeof(BoxCollider));
+			t.Add("MoreGamesButton", null, typeof(MoreGamesButtonManager), typeof(BoxCollider));
 			return t.Root;
 		});
 	}

@@ -20,6 +20,9 @@ public static class LevelScene
 
 		t.Add("CubesController", null, typeof(CubesController));
 		t.Add("GameLevelController", null, typeof(GameLevelController));
+		// NGUI's root scales its pixels down to a screen 2 world units high; the hunter's throws fly
+		// for a time by the world distance.
+		t["UI Root"].transform.localScale = Vector3.one * (2f / t.Get<UIRoot>("UI Root").manualHeight);
 
 		t.Add("CubesPanel", "UI Root");
 		t.Add("Cubes", "CubesPanel", typeof(CubesContainerManager));
@@ -34,6 +37,9 @@ public static class LevelScene
 
 		t.Add("Girl", "UI Root", typeof(GirlManager));
 		t.Add("Hunter", "UI Root", typeof(HunterManager));
+		// The girl's and the hunter's animations play each clip once (the code waits for them to end).
+		t.Get<GirlManager>("Girl").sAnimation = Animation(t, "GirlAnimation", "Girl");
+		t.Get<HunterManager>("Hunter").sAnimation = Animation(t, "HunterAnimation", "Hunter");
 		t.Add("BigSnowball", "Hunter", typeof(BigSnowballManager), typeof(UISprite));
 		t.Add("Granade", "Hunter", typeof(UISprite), typeof(GranadeManager));
 		HunterManager hunter = t.Get<HunterManager>("Hunter");
@@ -69,9 +75,22 @@ public static class LevelScene
 		panel.tutorial1Boxes = t.Add("TutorialBoxes", "Tutorials", typeof(TutorialIngameBoxesManager), typeof(BoxCollider)).GetComponent<TutorialIngameBoxesManager>();
 		panel.tutorialCircle.gameObject.SetActive(false);
 		panel.tutorial1Boxes.gameObject.SetActive(false);
+		// Tutorial 11's field: a tap on its marked group (level 11's tutorial colours from field 52).
+		panel.tutorial11Manager = t.Add("Tutorial11", "Tutorials", typeof(Tutorial11Manager)).GetComponent<Tutorial11Manager>();
+		panel.tutorial11Manager.tutorialManager = panel;
+		Tutorial11ColliderManager field11 = t.Add("Tutorial11Field", "Tutorial11", typeof(Tutorial11ColliderManager), typeof(BoxCollider)).GetComponent<Tutorial11ColliderManager>();
+		field11.manager11 = panel.tutorial11Manager;
+		field11.fieldId = 52;
 		panel.girlPanelTablet = Scenes.GirlPanel(t, "TutorialGirlTablet", "Tutorials", "tablet");
 		panel.girlPanelPhone = Scenes.GirlPanel(t, "TutorialGirlPhone", "Tutorials", "phone");
 		tutorials.SetActive(false);
+	}
+
+	static UISpriteAnimation Animation(Table t, string name, string parent)
+	{
+		UISpriteAnimation animation = t.Add(name, parent, typeof(UISprite), typeof(UISpriteAnimation)).GetComponent<UISpriteAnimation>();
+		animation.loop = false;
+		return animation;
 	}
 
 	static void Booster(Table t, string name, Boosters type)

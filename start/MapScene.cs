@@ -1,7 +1,7 @@
 // The "MapScene" scene: the draggable map (MapInit) with its backgrounds container and the level icons'
-// container, the top panel's counters and buttons, the music, and the prefabs the map instantiates (the
-// level-icon pack of ten, the friend marker). The map and pre-level tutorial panels are in every scene's
-// dialogs panel (Scenes.GameScene).
+// container, the top panel's counters and buttons, the music, the story, the debug buttons, and the
+// prefabs the map instantiates (the level-icon pack of ten, the friend marker). The map and pre-level
+// tutorial panels are in every scene's dialogs panel (Scenes.GameScene).
 using UnityEngine;
 
 public static class MapScene
@@ -35,6 +35,10 @@ public static class MapScene
 		t.Add("CoinsButton", "TopPanel", typeof(CoinsButtonManager), typeof(BoxCollider));
 		t.Add("CashButton", "TopPanel", typeof(CashButtonManager), typeof(BoxCollider));
 		t.Add("LivesButton", "TopPanel", typeof(LivesManager), typeof(BoxCollider));
+		// The lives count and, while lives are unlimited, their time left: one label its localization writes.
+		LivesManager lives = t.Get<LivesManager>("LivesButton");
+		lives.counter = t.Add("LivesCounter", "LivesButton", typeof(UILabel), typeof(UILocalize)).GetComponent<UILabel>();
+		lives.counterLocalize = lives.counter.GetComponent<UILocalize>();
 		t.Add("GiftsButton", "TopPanel", typeof(GiftsIconManager), typeof(BoxCollider));
 		t.Add("FacebookButton", "TopPanel", typeof(FacebookButtonManager), typeof(BoxCollider));
 		t.Add("SettingsButton", "TopPanel", typeof(SettingsButtonManager), typeof(BoxCollider));
@@ -43,6 +47,39 @@ public static class MapScene
 		close.button = close.GetComponent<UISprite>();
 		close.collider = close.GetComponent<BoxCollider>();
 		t.Add("Music", "UI Root", typeof(MusicManager));
+		Story(t);
+
+		// The debug buttons: the on-screen console (on the map's Loader object, hidden) and the Facebook logout.
+		t["MapScene"].AddComponent<Console>().enabled = false;
+		t.Add("DebugConsoleButton", "UI Root", typeof(DebugConsoleButton), typeof(BoxCollider));
+		t.Add("DebugLogoutButton", "UI Root", typeof(DebugFBlogoutButton), typeof(BoxCollider));
+	}
+
+	/// <summary>
+	/// The story icon and the story (hidden until the icon shows it): its three pictures (a tap on them
+	/// moves on), the text, the arrows and the close button.
+	/// </summary>
+	static void Story(Table t)
+	{
+		t.Add("Story", "UI Root", typeof(StoryManager), typeof(BoxCollider));
+		StoryManager story = t.Get<StoryManager>("Story");
+		story.background1 = t.Add("StoryPicture1", "Story", typeof(UITexture)).GetComponent<UITexture>();
+		story.background2 = t.Add("StoryPicture2", "Story", typeof(UITexture)).GetComponent<UITexture>();
+		story.background3 = t.Add("StoryPicture3", "Story", typeof(UITexture)).GetComponent<UITexture>();
+		story.description = t.Add("StoryText", "Story", typeof(UILabel), typeof(UILocalize)).GetComponent<UILabel>();
+		story.leftButton = StoryArrow(t, "StoryLeftArrow", story, -1);
+		story.rightButton = StoryArrow(t, "StoryRightArrow", story, 1);
+		t.Add("CloseStoryButton", "Story", typeof(CloseStoryButtonManager), typeof(BoxCollider)).GetComponent<CloseStoryButtonManager>().storyManager = story;
+		t["Story"].SetActive(false);
+		t.Add("StoryIcon", "TopPanel", typeof(StoryIconManager), typeof(BoxCollider)).GetComponent<StoryIconManager>().story = story;
+	}
+
+	static GameObject StoryArrow(Table t, string name, StoryManager story, int direction)
+	{
+		StorySlideButton arrow = t.Add(name, "Story", typeof(StorySlideButton), typeof(BoxCollider)).GetComponent<StorySlideButton>();
+		arrow.sm = story;
+		arrow.direction = direction;
+		return arrow.gameObject;
 	}
 
 	/// <summary>

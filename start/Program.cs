@@ -1,5 +1,6 @@
 // The program's start: the stand-in game server in-process (its players kept in <data>/server-state.json),
-// the "Start" scene, then frames while typed commands come in: tap NAME [N], wait SECONDS, list, quit.
+// the "Start" scene, then frames while typed commands come in: tap NAME [N], wait SECONDS, list,
+// background and foreground (the app leaves and comes back to the screen), quit.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -50,13 +51,19 @@ public static class Program
 			case "wait" when words.Length == 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds):
 				Session.Wait(seconds);
 				return true;
+			case "background":
+				Host.Pause(true);
+				return true;
+			case "foreground":
+				Host.Pause(false);
+				return true;
 			case "list":
 				foreach (string name in Session.Tappable()) System.Console.WriteLine(name);
 				return true;
 			case "quit":
 				return false;
 			default:
-				Debug.Log("commands: tap NAME [N], wait SECONDS, list, quit");
+				Debug.Log("commands: tap NAME [N], wait SECONDS, list, background, foreground, quit");
 				return true;
 		}
 	}

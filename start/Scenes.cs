@@ -32,12 +32,11 @@ public static class Scenes
 		Host.RegisterScene("PromoNoLives", PromoScene);
 	}
 
-	// Nothing in src returns from the promo scenes: only their Loader.
+	// Nothing in src returns from the promo scenes: only their Loader, with the dialogs parts its Start and
+	// the loading's end call on (DialogsController).
 	static void PromoScene()
 	{
-		Table t = new Table();
-		t.Add("UI Root", null, typeof(UIRoot));
-		t.Add("PromoScene", "UI Root", typeof(Loader));
+		GameScene("PromoScene");
 	}
 
 	/// <summary>

@@ -36,7 +36,8 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-			if (go != null) go.keepOnLoad = true;
+			if (go != null && go.transform.parent != null) Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects.");
+			else if (go != null) go.keepOnLoad = true;
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original); }

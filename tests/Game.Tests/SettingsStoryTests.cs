@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using GameServerStub;
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+// The settings dialog, the story and the map's debug buttons through the program as it runs: a new guest
+// leaves level 1 for the map by the level's exit button, then taps as a player would.
+public class SettingsStoryTests : IDisposable
+{
+	readonly GameServer server = new GameServer();
+	readonly string data = Path.Combine(Path.GetTempPath(), "settings-story-" + Guid.NewGuid().ToString("N"));
+
+	public SettingsStoryTests()
+	{
+		server.Clock = () => new DateTime(2025, 3, 1, 12, 0, 0, DateTimeKind.Utc);
+	}
+
+	public void Dispose()
+	{
+		server.Stop();
+		Host.Reset();
+		Environment.SetEnvironmentVariable("UNITY_WWW_ORIGIN", null);
+		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
+		if (Directory.Exists(data)) Directory.Delete(data, true);
+	}
+
+	static bool Opened(string dialog)
+	{
+		return GameObject.Find("DialogsController") != null && DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
+	}
+
+	// Waits until the dialog takes taps, then taps the button.
+	static void TapWhenOpen<T>(string button) where T : DialogsParent
+	{
+		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<T>().Any(d => d.dialogClickAllowed), 5f));
+		Assert.True(Session.Tap(button));
+	}
+
+	// A new guest starts level 1 and leaves it by the exit button; the map opens with the level's dialog,
+	// which is closed.
+	void ToMap()
+	{
+		Session.Start(server.Start(), data);
+		Assert.True(Host.RunUntil(() => Opened("GametypeDialog"), 10f));
+		TapWhenOpen<GametypeDialog>("GuestButton");
+		Assert.True(Host.RunUntil(() => GameObject.Find("GameLevelController") != null && GameLevelController.Instance.inited && CubesController.Instance.animalsOnField > 0, 15f));
+		Assert.True(Session.Tap("EndLevelButton"));
+		Assert.True(Host.RunUntil(() => Opened("ExitDialog"), 3f));
+		TapWhenOpen<ExitDialog>("ExitButton");
+		Assert.True(Host.RunUntil(() => GameController.Instance.sceneName == "map" && DialogsController.Instance.OpenedDialogs > 0, 20f));
+		TapWhenOpen<LevelDialog>("CloseButton");
+		Assert.True(Host.RunUntil(() => DialogsController.Instance.OpenedDialogs == 0, 3f));
+	}
+
+	static void OpenSettings()
+	{
+		Assert.True(Session.Tap("SettingsButton"));
+		Assert.True(Host.RunUntil(() => Opened("SettingsDialogNew") && GameController.Instance.settingsDialogClose.dialog != null, 3f));
+	}
+
+	static bool EffectPlaying()
+	{
+		return SoundEffectsController.Instance.GetComponents<AudioSource>().Any(s => s.isPlaying);
+	}
+
+	[Fact]
+	public void SoundAndMusicSwitchesAreKeptAndSilenceTheEffectsAndTheMusic()
+	{
+		ToMap();
+		AudioSource music = GameController.Instance.currentMusic.musicSource;
+		Assert.True(music.enabled);
+		Assert.Equal(1f, music.volume);   // the kept music volume (SoundInit's first value)
+		OpenSettings();
+		Assert.True(EffectPlaying());
+		Assert.Equal(0.7f, SoundEffectsController.Instance.GetComponent<AudioSource>().volume);   // the kept sound volume
+
+		Assert.True(Session.Tap("SoundButton"));
+		Assert.True(Session.Tap("MusicButton"));
+		Host.Run(1.5f);
+		Assert.Equal(0, PlayerPrefs.GetInt("sound"));
+		Assert.Equal(0, PlayerPrefs.GetInt("music"));
+		Assert.Equal(0f, music.volume);
+		Assert.False(EffectPlaying());
+		Assert.True(Session.Tap("CloseSettingsButton"));
+		Assert.True(Host.RunUntil(() => DialogsController.Instance.OpenedDialogs == 0, 3f));
+		Assert.False(EffectPlaying());   // the closing makes no sound now
+
+		// Music back on, at the volume kept in PlayerPrefs.
+		PlayerPrefs.SetFloat("musicVol", 0.4f);
+		OpenSettings();
+		Assert.True(Session.Tap("MusicButton"));
+		Host.Run(1f);
+		Assert.Equal(1, PlayerPrefs.GetInt("music"));
+		Assert.Equal(0.4f, music.volume, 3);
+	}
+
+	[Fact]
+	public void ALanguageFlagKeepsTheLanguageAndRestartsTheGameFromStartInIt()
+	{
+		ToMap();
+		var loaded = new List<string>();
+		Action<string> onLoad = loaded.Add;
+		Host.SceneLoaded += onLoad;
+		try
+		{
+			OpenSettings();
+			Assert.True(Session.Tap("Flag2"));   // German
+			Assert.True(Host.RunUntil(() => Opened("GametypeDialog"), 10f));
+		}
+		finally
+		{
+			Host.SceneLoaded -= onLoad;
+		}
+		Assert.Equal(new[] { "Start" }, loaded);
+		Assert.Equal("de", PlayerPrefs.GetString("language"));
+
+		TapWhenOpen<GametypeDialog>("GuestButton");
+		Assert.True(Host.RunUntil(() => GameController.Instance.localeLang != null, 5f));
+		Assert.Equal("de", GameController.Instance.localeLang);
+		Assert.Equal("German", Localization.instance.currentLanguage);
+	}
+
+	[Fact]
+	public void ContactUsWritesToTheServersSupportAddressAndTheLinksOpenOrLeaveForThePromo()
+	{
+		ToMap();
+		OpenSettings();
+		Assert.True(Session.Tap("ContactUsButton"));
+		Assert.True(Session.Tap("PrivacyButton"));
+		Assert.True(Session.Tap("RateButton"));
+
+		EtceteraStandIn.Email mail = Assert.Single(EtceteraStandIn.Emails);
+		Assert.Equal("support@game.example", mail.ToAddress);   // SUPPORT_EMAIL of the server's config
+		Assert.Contains(SystemInfo.deviceModel, mail.Subject);
+		Assert.Equal(new[] { "https://cdn.example/privacy/privacy.html" }, Host.OpenedUrls);
+		Assert.Single(EtceteraStandIn.ReviewPrompts);
+
+		Assert.True(Session.Tap("MoreGamesButton"));
+		Assert.True(Host.RunUntil(() => GameController.Instance.sceneName == "promo", 10f));
+		Assert.Null(GameObject.Find("Map"));
+	}
+
+	[Fact]
+	public void TheStoryIconShowsThreeSlidesTheArrowsMoveAndTheCloseButtonEndsIt()
+	{
+		ToMap();
+		Assert.True(Session.Tap("StoryIcon"));
+		Func<string> shown = () => string.Join(",", new[] { "StoryPicture1", "StoryPicture2", "StoryPicture3", "StoryLeftArrow", "StoryRightArrow" }.Where(n => GameObject.Find(n) != null));
+		Func<string> text = () => GameObject.Find("StoryText").GetComponent<UILocalize>().key;
+		Assert.True(Host.RunUntil(() => GameObject.Find("StoryText") != null, 2f));
+		Assert.Equal("StoryPicture1,StoryRightArrow", shown());
+		Assert.Equal("Dialogs.Story.Title1", text());
+
+		Assert.True(Session.Tap("StoryRightArrow"));
+		Host.Run(0.5f);
+		Assert.Equal("StoryPicture2,StoryLeftArrow,StoryRightArrow", shown());
+		Assert.True(Session.Tap("StoryRightArrow"));
+		Host.Run(0.5f);
+		Assert.Equal("StoryPicture3,StoryLeftArrow", shown());
+		Assert.Equal("Dialogs.Story.Title3", text());
+		Assert.True(Session.Tap("StoryLeftArrow"));
+		Host.Run(0.5f);
+		Assert.Equal("StoryPicture2,StoryLeftArrow,StoryRightArrow", shown());
+
+		Assert.True(Session.Tap("CloseStoryButton"));
+		Assert.Null(GameObject.Find("Story"));
+		Assert.Contains("StoryIcon", Session.Tappable());
+	}
+
+	[Fact]
+	public void TheDebugButtonsToggleTheConsoleAndLogOutOfFacebook()
+	{
+		ToMap();
+		Console console = GameObject.Find("MapScene").GetComponent<Console>();
+		Assert.True(Session.Tap("DebugConsoleButton"));
+		Assert.True(console.enabled);
+		Assert.True(Session.Tap("DebugConsoleButton"));
+		Assert.False(console.enabled);
+
+		UserController.Instance.fbID = "10001";
+		PlayerPrefs.SetInt("isFB", 1);
+		Assert.True(Session.Tap("DebugLogoutButton"));
+		Assert.Equal(0, PlayerPrefs.GetInt("isFB"));
+		Assert.Equal("", UserController.Instance.fbID);
+	}
+}
