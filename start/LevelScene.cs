@@ -60,9 +60,6 @@ public static class LevelScene
 		t.Add("CoinsButton", "TopPanel", typeof(CoinsButtonManager), typeof(BoxCollider));
 		t.Add("CashButton", "TopPanel", typeof(CashButtonManager), typeof(BoxCollider));
 		t.Get<Loader>("LevelScene").topPanel = t["TopPanel"];
-		Booster(t, "ColorBombBooster", Boosters.colorbomb);
-		Booster(t, "BombBooster", Boosters.radiusbomb);
-		Booster(t, "StarBombBooster", Boosters.starbomb);
 		Booster(t, "AntiIceBooster", Boosters.antiice);
 		Booster(t, "ScissorsBooster", Boosters.scissors);
 		Booster(t, "BoomerangBooster", Boosters.boomerang);
