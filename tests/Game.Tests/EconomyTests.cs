@@ -11,51 +11,16 @@ using Xunit;
 // The economy through the program as it runs (the scene tables from start/, the stand-in server
 // in-process with a fixed clock, the frame loop), by the taps a player types: lives, the boosters
 // before and in a level, extra moves, the store with the billing stand-in, the daily bonus.
-public class EconomyTests : IDisposable
+public class EconomyTests : ProgramRun
 {
-	readonly GameServer server = new GameServer();
-	readonly string data = Path.Combine(Path.GetTempPath(), "economy-" + Guid.NewGuid().ToString("N"));
-	DateTime now = new DateTime(2025, 3, 1, 12, 0, 0, DateTimeKind.Utc);
-
-	public EconomyTests()
-	{
-		server.Clock = () => now;
-	}
-
-	public void Dispose()
-	{
-		server.Stop();
-		Host.Reset();
-		Environment.SetEnvironmentVariable("UNITY_WWW_ORIGIN", null);
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
-		if (Directory.Exists(data)) Directory.Delete(data, true);
-	}
-
 	PlayerState Player
 	{
 		get { return server.FindPlayer(SystemInfo.deviceUniqueIdentifier); }
 	}
 
-	static bool Opened(string dialog)
-	{
-		return GameObject.Find("DialogsController") != null && DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
-	}
-
 	static bool OnMap()
 	{
 		return GameObject.Find("MapScene") != null && GameObject.Find("Loading") == null && GameController.Instance.lives != null;
-	}
-
-	static bool InLevel(int level)
-	{
-		return GameObject.Find("GameLevelController") != null && GameLevelController.Instance.inited && GameLevelController.Instance.levelId == level;
-	}
-
-	// Taps a button of the open dialog of that kind once the dialog takes taps.
-	static void TapIn<T>(string button) where T : DialogsParent
-	{
-		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<T>().Any(d => d.dialogClickAllowed), 5f), typeof(T).Name + " takes no taps");
-		Assert.True(Session.Tap(button));
 	}
 
 	// Taps the close button of that dialog once it takes taps, and waits until it has closed.
@@ -65,13 +30,6 @@ public class EconomyTests : IDisposable
 		int index = Host.Objects.Where(go => go.activeInHierarchy && go.name == "CloseButton").ToList().FindIndex(go => go.transform.parent == dialog.transform);
 		Assert.True(Session.Tap("CloseButton", index + 1));
 		Assert.True(Host.RunUntil(() => !dialog.gameObject.activeSelf, 2f));
-	}
-
-	// Taps a cube once the board has settled from the last tap.
-	static void TapCube(string name)
-	{
-		Assert.True(Host.RunUntil(() => GameLevelController.Instance.touchAllowed && CubesController.Instance.inDrop <= 0, 5f));
-		Assert.True(Session.Tap(name));
 	}
 
 	// Taps the map's icon of that level: its level dialog opens.

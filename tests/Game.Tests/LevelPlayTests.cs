@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using GameServerStub;
 using UnityEngine;
@@ -9,59 +8,13 @@ using Xunit;
 // stand-in server in-process, the frame loop), by the taps a player types: level 1 won through its
 // tutorial, level 2 lost out of moves, a level left from the pause menu or half-played, the girl's
 // boomerang. The boards come from the levels' tutorial colours in stubs/GameServer/gamedata.json.
-public class LevelPlayTests : IDisposable
+public class LevelPlayTests : ProgramRun
 {
-	readonly GameServer server = new GameServer();
-	readonly string data = Path.Combine(Path.GetTempPath(), "level-play-" + Guid.NewGuid().ToString("N"));
-
-	public LevelPlayTests()
-	{
-		server.Clock = () => new DateTime(2025, 3, 1, 12, 0, 0, DateTimeKind.Utc);
-	}
-
-	public void Dispose()
-	{
-		server.Stop();
-		Host.Reset();
-		Environment.SetEnvironmentVariable("UNITY_WWW_ORIGIN", null);
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
-		if (Directory.Exists(data)) Directory.Delete(data, true);
-	}
-
-	static bool Opened(string dialog)
-	{
-		return GameObject.Find("DialogsController") != null && DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
-	}
-
-	static bool InLevel(int level)
-	{
-		return GameObject.Find("GameLevelController") != null && GameLevelController.Instance.inited && GameLevelController.Instance.levelId == level;
-	}
-
-	static bool Shown(string name)
-	{
-		return Host.Objects.Any(go => go.name == name && go.activeInHierarchy);
-	}
-
 	// Waits until the named object takes taps, then taps it.
 	static void Tap(string name, float maxSeconds = 5f)
 	{
 		Assert.True(Host.RunUntil(() => Shown(name), maxSeconds), name + " not shown");
 		Assert.True(Session.Tap(name));
-	}
-
-	// Taps a button of the open dialog of that kind once the dialog takes taps.
-	static void TapIn<T>(string name) where T : DialogsParent
-	{
-		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<T>().Any(d => d.dialogClickAllowed), 5f), typeof(T).Name + " takes no taps");
-		Tap(name);
-	}
-
-	// Taps a cube once the board has settled from the last tap.
-	static void TapCube(string name)
-	{
-		Assert.True(Host.RunUntil(() => GameLevelController.Instance.touchAllowed && CubesController.Instance.inDrop <= 0, 5f));
-		Tap(name);
 	}
 
 	// A new guest's first run, up to level 1's board under its tutorial.

@@ -1,58 +1,27 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using GameServerStub;
 using Prime31;
 using UnityEngine;
 using Xunit;
 
 // The settings dialog, the story and the map's debug buttons through the program as it runs: a new guest
 // leaves level 1 for the map by the level's exit button, then taps as a player would.
-public class SettingsStoryTests : IDisposable
+public class SettingsStoryTests : ProgramRun
 {
-	readonly GameServer server = new GameServer();
-	readonly string data = Path.Combine(Path.GetTempPath(), "settings-story-" + Guid.NewGuid().ToString("N"));
-
-	public SettingsStoryTests()
-	{
-		server.Clock = () => new DateTime(2025, 3, 1, 12, 0, 0, DateTimeKind.Utc);
-	}
-
-	public void Dispose()
-	{
-		server.Stop();
-		Host.Reset();
-		Environment.SetEnvironmentVariable("UNITY_WWW_ORIGIN", null);
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
-		if (Directory.Exists(data)) Directory.Delete(data, true);
-	}
-
-	static bool Opened(string dialog)
-	{
-		return GameObject.Find("DialogsController") != null && DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
-	}
-
-	// Waits until the dialog takes taps, then taps the button.
-	static void TapWhenOpen<T>(string button) where T : DialogsParent
-	{
-		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<T>().Any(d => d.dialogClickAllowed), 5f));
-		Assert.True(Session.Tap(button));
-	}
-
 	// A new guest starts level 1 and leaves it by the exit button; the map opens with the level's dialog,
 	// which is closed.
 	void ToMap()
 	{
 		Session.Start(server.Start(), data);
 		Assert.True(Host.RunUntil(() => Opened("GametypeDialog"), 10f));
-		TapWhenOpen<GametypeDialog>("GuestButton");
+		TapIn<GametypeDialog>("GuestButton");
 		Assert.True(Host.RunUntil(() => GameObject.Find("GameLevelController") != null && GameLevelController.Instance.inited && CubesController.Instance.animalsOnField > 0, 15f));
 		Assert.True(Session.Tap("EndLevelButton"));
 		Assert.True(Host.RunUntil(() => Opened("ExitDialog"), 3f));
-		TapWhenOpen<ExitDialog>("ExitButton");
+		TapIn<ExitDialog>("ExitButton");
 		Assert.True(Host.RunUntil(() => GameController.Instance.sceneName == "map" && DialogsController.Instance.OpenedDialogs > 0, 20f));
-		TapWhenOpen<LevelDialog>("CloseButton");
+		TapIn<LevelDialog>("CloseButton");
 		Assert.True(Host.RunUntil(() => DialogsController.Instance.OpenedDialogs == 0, 3f));
 	}
 
@@ -118,7 +87,7 @@ public class SettingsStoryTests : IDisposable
 		Assert.Equal(new[] { "Start" }, loaded);
 		Assert.Equal("de", PlayerPrefs.GetString("language"));
 
-		TapWhenOpen<GametypeDialog>("GuestButton");
+		TapIn<GametypeDialog>("GuestButton");
 		Assert.True(Host.RunUntil(() => GameController.Instance.localeLang != null, 5f));
 		Assert.Equal("de", GameController.Instance.localeLang);
 		Assert.Equal("German", Localization.instance.currentLanguage);

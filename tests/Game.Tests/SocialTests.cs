@@ -13,28 +13,13 @@ using Xunit;
 // in-process, the frame loop), by the taps a player types, with the test identity and its friends in the
 // Facebook stand-in's settings file (Prime31/facebook.json): Sam and Alex play the game, Robin and Kim
 // can be invited, Sam sent a life and Alex moves.
-public class SocialTests : IDisposable
+public class SocialTests : ProgramRun
 {
 	const string Me = "100000000000010", Sam = "100000000000001", Alex = "100000000000002";
 
-	readonly GameServer server = new GameServer();
-	readonly string data = Path.Combine(Path.GetTempPath(), "social-" + Guid.NewGuid().ToString("N"));
-	DateTime now = new DateTime(2025, 3, 1, 12, 0, 0, DateTimeKind.Utc);
-
 	public SocialTests()
 	{
-		server.Clock = () => now;
 		server.Start();
-	}
-
-	public void Dispose()
-	{
-		server.Stop();
-		Host.Reset();
-		Environment.SetEnvironmentVariable("UNITY_WWW_ORIGIN", null);
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
-		Environment.SetEnvironmentVariable("FACEBOOK_STANDIN_FILE", null);
-		if (Directory.Exists(data)) Directory.Delete(data, true);
 	}
 
 	/// <summary>
@@ -67,26 +52,11 @@ public class SocialTests : IDisposable
 		Environment.SetEnvironmentVariable("FACEBOOK_STANDIN_FILE", file);
 	}
 
-	static bool Opened(string dialog)
-	{
-		return GameObject.Find("DialogsController") != null && DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
-	}
-
-	static bool Shown(string name)
-	{
-		return Host.Objects.Any(go => go.name == name && go.activeInHierarchy);
-	}
-
 	// The map with its icons placed and no dialog open (the controllers are only looked at while alive).
 	static bool OnMap()
 	{
 		return GameController.isAlive && GameController.Instance.sceneName == "map" && Shown("Levelicon")
 			&& GameObject.Find("DialogsController") != null && DialogsController.Instance.OpenedDialogs == 0;
-	}
-
-	static bool InLevel(int level)
-	{
-		return GameObject.Find("GameLevelController") != null && GameLevelController.Instance.inited && GameLevelController.Instance.levelId == level;
 	}
 
 	// Waits until the named object is shown and every open dialog takes taps, then taps it.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using GameServerStub;
 using UnityEngine;
@@ -8,31 +7,8 @@ using Xunit;
 
 // The start-up jobs through the program as it runs: the scene tables from start/, the stand-in
 // server in-process and the frame loop.
-public class StartJobsTests : IDisposable
+public class StartJobsTests : ProgramRun
 {
-	readonly GameServer server = new GameServer();
-	readonly string data = Path.Combine(Path.GetTempPath(), "start-jobs-" + Guid.NewGuid().ToString("N"));
-	DateTime now = new DateTime(2025, 3, 1, 12, 0, 0, DateTimeKind.Utc);
-
-	public StartJobsTests()
-	{
-		server.Clock = () => now;
-	}
-
-	public void Dispose()
-	{
-		server.Stop();
-		Host.Reset();
-		Environment.SetEnvironmentVariable("UNITY_WWW_ORIGIN", null);
-		Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
-		if (Directory.Exists(data)) Directory.Delete(data, true);
-	}
-
-	static bool Opened(string dialog)
-	{
-		return GameObject.Find("DialogsController") != null && DialogsController.Instance.IsDialogOpened(dialog + "(Clone)");
-	}
-
 	static bool LevelStarted()
 	{
 		return GameObject.Find("GameLevelController") != null && GameLevelController.Instance.inited;
