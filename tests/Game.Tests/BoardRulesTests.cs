@@ -85,6 +85,15 @@ public class BoardRulesTests : IDisposable
 		"o o o o o o o o o o o o",
 	};
 
+	static readonly string[] SixRows = {
+		"o o o o o o o o o o A o",
+		"o o o o o o o o o o o o",
+		"o o o o o o o o o o o o",
+		"o o o o o o o o o o o o",
+		"o o o o o o o o o o o o",
+		"o o o o o o o o o o o o",
+	};
+
 	[Fact]
 	public void ThreeOrMoreTouchingCubesOfOneColourGoForAMoveAndWhatIsAboveFalls()
 	{
@@ -220,14 +229,7 @@ public class BoardRulesTests : IDisposable
 	[InlineData(Boosters.starbomb)]
 	public void ABombClearsItsPatternForBombGems(Boosters kind)
 	{
-		Load(new[] {
-			"o o o o o o o o o o A o",
-			"o o o o o o o o o o o o",
-			"o o o o o o o o o o o o",
-			"o o o o o o o o o o o o",
-			"o o o o o o o o o o o o",
-			"o o o o o o o o o o o o",
-		}, new[] {
+		Load(SixRows, new[] {
 			"1 2 1 2 1 2 1 2 1 2 - 2",
 			"2 1 2 1 2 1 2 1 2 1 2 1",
 			"1 2 1 2 1 2 1 2 1 2 1 2",
@@ -306,14 +308,7 @@ public class BoardRulesTests : IDisposable
 	[Fact]
 	public void LevelElevensTutorialLetsItsMarkedGroupBeTapped()
 	{
-		Load(new[] {
-			"o o o o o o o o o o A o",
-			"o o o o o o o o o o o o",
-			"o o o o o o o o o o o o",
-			"o o o o o o o o o o o o",
-			"o o o o o o o o o o o o",
-			"o o o o o o o o o o o o",
-		}, new[] {
+		Load(SixRows, new[] {
 			"1 2 1 2 1 2 1 2 1 2 - 2",
 			"2 1 2 1 2 1 2 1 2 1 2 1",
 			"1 2 1 2 1 2 1 2 1 2 1 2",
