@@ -12,26 +12,25 @@ namespace Prime31
 		public static int scheduleNotification(long secondsFromNow, string title, string subtitle, string tickerText, string extraData, int requestCode)
 		{
 			int code = requestCode >= 0 ? requestCode : EtceteraStandIn.NextRequestCode();
-			EtceteraStandIn.Notifications.Add(new EtceteraStandIn.Notification(secondsFromNow, title, subtitle, tickerText, extraData, code));
+			EtceteraStandIn.Notifications.Add(new EtceteraStandIn.Notification(secondsFromNow));
 			Debug.Log("[Etcetera stand-in] notification " + code + " scheduled in " + secondsFromNow + " s: " + title + " / " + subtitle);
 			return code;
 		}
 
 		public static void checkForNotifications()
 		{
-			EtceteraStandIn.NotificationChecks++;
 			Debug.Log("[Etcetera stand-in] checkForNotifications");
 		}
 
 		public static void showEmailComposer(string toAddress, string subject, string text, bool isHTML)
 		{
-			EtceteraStandIn.Emails.Add(new EtceteraStandIn.Email(toAddress, subject, text, isHTML));
+			EtceteraStandIn.Emails.Add(new EtceteraStandIn.Email(toAddress, subject));
 			Debug.Log("[Etcetera stand-in] e-mail composer to " + toAddress + ": " + subject);
 		}
 
 		public static void askForReviewNow(string title, string message, bool isAmazonAppStore)
 		{
-			EtceteraStandIn.ReviewPrompts.Add(new EtceteraStandIn.ReviewPrompt(title, message, isAmazonAppStore));
+			EtceteraStandIn.ReviewPrompts.Add(new EtceteraStandIn.ReviewPrompt());
 			Debug.Log("[Etcetera stand-in] review prompt: " + title);
 		}
 	}
@@ -59,14 +58,13 @@ namespace Prime31
 	/// <summary>The device stand-in's own API for tests: what the game asked of the device.</summary>
 	public static class EtceteraStandIn
 	{
-		public sealed record Notification(long SecondsFromNow, string Title, string Subtitle, string TickerText, string ExtraData, int RequestCode);
-		public sealed record Email(string ToAddress, string Subject, string Text, bool IsHTML);
-		public sealed record ReviewPrompt(string Title, string Message, bool IsAmazonAppStore);
+		public sealed record Notification(long SecondsFromNow);
+		public sealed record Email(string ToAddress, string Subject);
+		public sealed record ReviewPrompt;
 
 		public static readonly List<Notification> Notifications = new List<Notification>();
 		public static readonly List<Email> Emails = new List<Email>();
 		public static readonly List<ReviewPrompt> ReviewPrompts = new List<ReviewPrompt>();
-		public static int NotificationChecks;
 
 		static int lastRequestCode;
 
@@ -77,7 +75,6 @@ namespace Prime31
 				Notifications.Clear();
 				Emails.Clear();
 				ReviewPrompts.Clear();
-				NotificationChecks = 0;
 				lastRequestCode = 0;
 			};
 		}

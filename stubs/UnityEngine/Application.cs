@@ -7,7 +7,7 @@ using System.Text.Json.Serialization;
 
 namespace UnityEngine
 {
-	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum LogType { Error, Warning, Log, Exception }
 	public enum ScreenOrientation { AutoRotation = 5 }
 
 	public static class Application
@@ -153,7 +153,7 @@ namespace UnityEngine
 		public bool wasCanceled { get { return false; } }
 	}
 
-	// Prints to stdout as "[Log] ...", "[Warning] ...", "[Error] ...", "[Exception] ..." and raises Host.Logged.
+	// Prints to stdout as "[Log] ...", "[Warning] ...", "[Error] ...", "[Exception] ..." and calls Application.logCallback.
 	public static class Debug
 	{
 		public static void Log(object message) { Host.Log(LogType.Log, Text(message), ""); }

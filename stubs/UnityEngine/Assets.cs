@@ -7,8 +7,8 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum FilterMode { Point, Bilinear }
-	public enum TextureWrapMode { Repeat, Clamp }
+	public enum FilterMode { Bilinear }
+	public enum TextureWrapMode { Clamp }
 	public enum TextureFormat { RGB565 = 7, DXT1 = 10 }
 
 	public class Texture : Object

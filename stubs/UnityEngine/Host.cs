@@ -18,10 +18,8 @@ namespace UnityEngine
 	public static class Host
 	{
 		public static float FrameStep = 1f / 30f;
-		public static string CurrentScene { get; private set; }
 		public static event Action<string> SceneLoaded;
 		public static event Action Resetting;
-		public static event Action<LogType, string> Logged;
 		public static List<string> OpenedUrls { get; } = new List<string>();
 
 		// Engine state.
@@ -66,7 +64,6 @@ namespace UnityEngine
 				foreach (GameObject go in objects.ToArray())
 					if (go.transform.parent == null && !go.prefabRoot && !go.destroyed && !Kept(go)) DestroyObject(go);
 				loadedLevel = index;
-				CurrentScene = name;
 			}
 			Build(scenes[index].Value);
 			SceneLoaded?.Invoke(name);
@@ -105,8 +102,6 @@ namespace UnityEngine
 			foreach (Type t in components) go.AddComponent(t);
 			return go;
 		}
-
-		public static void Tag(GameObject go, string tag) { go.tagName = tag; }
 
 		public static IEnumerable<GameObject> Objects { get { return objects.Where(go => !go.IsPrefab).ToArray(); } }
 
@@ -298,7 +293,6 @@ namespace UnityEngine
 			timeScale = 1f;
 			deltaTime = FrameStep;
 			loadedLevel = 0;
-			CurrentScene = null;
 			Random.Reseed();
 			scenes.Clear();
 			PlayerPrefs.Drop();
@@ -505,7 +499,6 @@ namespace UnityEngine
 		{
 			string label = type == LogType.Log ? "Log" : type == LogType.Warning ? "Warning" : type == LogType.Exception ? "Exception" : "Error";
 			System.Console.Out.WriteLine("[" + label + "] " + message);
-			Logged?.Invoke(type, message);
 			Application.logCallback?.Invoke(message, stackTrace, type);
 		}
 	}
