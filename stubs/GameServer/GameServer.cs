@@ -1,7 +1,9 @@
 // Stands in for the game's server (a game's server is not rebuilt): a plain HTTP server on 127.0.0.1
 // that answers the REST calls under /api/game/, the AMF gateway (AmfGateway.cs) and resources (blank
 // images), with players kept in memory (and, when StateFile is set, in that file between runs) and game
-// data from gamedata.json.
+// data from gamedata.json. Payment verification credits the reported package without checking the
+// store's signature (the store's key can't be had): the purchase check is held by billing, whose stand-in
+// answers paid only on a test's own call.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -139,7 +141,7 @@ namespace GameServerStub
 					Rest(context, path.Substring("/api/game".Length).Trim('/'));
 				else if (path == "/amf/gateway.php" && context.Request.HttpMethod == "POST")
 					Reply(context, 200, "application/x-amf", Gateway(ReadBody(context)));
-				else if (path.StartsWith("/amf/resources/"))
+				else if (path.StartsWith("/amf/resources/") || path.EndsWith("/picture"))   // also Facebook avatars
 					Reply(context, 200, "image/png", BlankPng);
 				else
 					Reply(context, 404, "text/plain", Encoding.UTF8.GetBytes("Not Found"));
