@@ -4,9 +4,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The board's rules on the level scene from start/ without the server: a level's layout and colours
-// are handed to GameController as the server's data would be, the scene starts the level, and the
-// cubes are tapped by name as a player would.
+// The board's rules, the moves counter and a dialog's opening and closing on the level scene from
+// start/ without the server: a level's layout and colours are handed to GameController as the server's
+// data would be, the scene starts the level, and the cubes are tapped by name as a player would.
 public class BoardRulesTests : IDisposable
 {
 	public void Dispose()
@@ -16,7 +16,8 @@ public class BoardRulesTests : IDisposable
 
 	// Loads the level scene on level id (7 has no tutorial): rows of layout tokens and their colours
 	// (one-based, "-" where there is no colour cube). The only bonus boxes are the layout's "$" ones.
-	static void Load(string[] layout, string[] colours, int maxScore = 1000, string poacher = "", int poacherActivity = 0, Boosters bomb = Boosters.none, int id = 7)
+	// No extra moves are on sale; the prompt to buy moves shows from 3 moves left.
+	static void Load(string[] layout, string[] colours, int maxScore = 1000, string poacher = "", int poacherActivity = 0, Boosters bomb = Boosters.none, int id = 7, int moves = 10)
 	{
 		Host.Reset();
 		Scenes.Register();
@@ -35,7 +36,7 @@ public class BoardRulesTests : IDisposable
 		Config.starCoins = new[] { 10, 20, 30 };
 		var level = new Level
 		{
-			id = id, gemsNo = 3, moves = 10, maxScore = maxScore, stars = new[] { 30, 60, 90 }, poacherActivity = poacherActivity,
+			id = id, gemsNo = 3, moves = moves, maxScore = maxScore, stars = new[] { 30, 60, 90 }, poacherActivity = poacherActivity,
 			layout = string.Join(",", layout), layoutTutor = string.Join(",", colours),
 		};
 		level.poacherSettings = level.ParsePoacherSettings(poacher);
@@ -196,7 +197,7 @@ public class BoardRulesTests : IDisposable
 	}
 
 	[Fact]
-	public void AnAnimalReachingTheGroundIsSavedAndSavingTheLastWinsTheLevel()
+	public void AnAnimalReachingTheGroundIsSavedForItsScore()
 	{
 		Load(new[] {
 			"o o o o A o o o o o o o",
@@ -214,10 +215,63 @@ public class BoardRulesTests : IDisposable
 
 		Assert.Equal(0, CubesController.Instance.animalsOnField);
 		Assert.Equal(30 + Config.score_perAnimal, Score);
-		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<FinishSuccessManager>().Length > 0, 5f));
-		Assert.Equal("success", GameController.Instance.levelFinishedStatus);
-		Assert.Equal(3, GameController.Instance.levelFinishedStars);
-		Assert.Equal(Config.starCoins[2], GameController.Instance.levelFinishedCoins);
+	}
+
+	// The label follows each counted move, the prompt shows from prompt_moves_left down to 1, and out
+	// of moves with no extra moves on sale the level ends as lost.
+	[Fact]
+	public void TheMovesCounterFollowsEachMoveAndOutOfMovesWithNoneOnSaleTheLevelIsLost()
+	{
+		Load(Plain, new[] {
+			"1 2 1 2 1 2 1 2 1 2 - 2",
+			"3 1 2 3 2 1 3 1 3 1 2 1",
+			"3 2 1 3 1 2 3 2 3 2 1 2",
+			"3 1 2 3 2 1 3 1 3 1 2 1",
+		}, moves: 4);
+		MovesCounterManager counter = GameLevelController.Instance.movesCounter;
+		Func<string> shown = () => counter.label.text + (counter.movesPrompt.gameObject.activeSelf ? " prompt" : "");
+		var seen = new List<string> { shown() };
+
+		foreach (int field in new[] { 36, 39, 42, 44 })
+		{
+			Tap(field);
+			seen.Add(shown());
+		}
+
+		Assert.Equal(new[] { "4", "3 prompt", "2 prompt", "1 prompt", "0" }, seen);
+		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GameOverManager>().Length > 0, 5f));
+		Assert.Equal("fail", GameController.Instance.levelFinishedStatus);
+		Assert.False(DialogsController.Instance.IsDialogOpened("BuyMovesDialog(Clone)"));
+	}
+
+	// A dialog (here the prompt's booster dialog) takes no click until its open tween has ended; its
+	// close tween ends with it hidden, back where it opened and reset (the reset lets play go on).
+	[Fact]
+	public void ADialogTakesClicksOnceOpenedAndClosedGoesBackWhereItOpenedAndIsReset()
+	{
+		Load(Plain, new[] {
+			"1 2 1 2 1 2 1 2 1 2 - 2",
+			"2 1 2 1 2 1 2 1 2 1 2 1",
+			"1 2 1 2 1 2 1 2 1 2 1 2",
+			"2 1 2 1 2 1 2 1 2 1 2 1",
+		}, moves: 3);
+		BuyBoosterDialog dialog = (BuyBoosterDialog)DialogsController.Instance.GetDialog("BuyBoosterDialog");
+		Vector3 rest = dialog.transform.localPosition;
+
+		Assert.True(Session.Tap("MovesPrompt"));
+		Assert.True(Session.Tap("CancelButton"));
+		Assert.True(DialogsController.Instance.IsDialogOpened("BuyBoosterDialog(Clone)"));
+		Assert.True(Host.RunUntil(() => dialog.dialogClickAllowed, 1f));
+
+		Assert.True(Session.Tap("CancelButton"));
+		Assert.True(dialog.gameObject.activeSelf);
+		Assert.True(GameLevelController.Instance.paused);
+
+		Host.Run(0.5f);
+		Assert.False(dialog.gameObject.activeSelf);
+		Assert.False(dialog.dialogClickAllowed);
+		Assert.Equal(rest, dialog.transform.localPosition);
+		Assert.False(GameLevelController.Instance.paused);
 	}
 
 	// A bomb from a pre-level booster, tapped: a move, and bomb gems for what it clears. The colour

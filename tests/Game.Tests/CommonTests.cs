@@ -13,15 +13,18 @@ public class CommonTests
 	}
 
 	[Fact]
-	public void ShuffleListKeepsEveryElementOnce()
+	public void ShuffleListGivesANewListInAnotherOrderAndLeavesTheCallersAsItIs()
 	{
 		var list = new List<int>();
 		for (int i = 0; i < 20; i++) list.Add(i);
+		var unshuffled = new List<int>(list);
 
 		List<int> shuffled = Common.ShuffleList(list);
 
+		Assert.Equal(unshuffled, list);
+		Assert.NotEqual(unshuffled, shuffled);   // one order in 20! is the same
 		shuffled.Sort();
-		Assert.Equal(list, shuffled);
+		Assert.Equal(unshuffled, shuffled);
 	}
 
 	[Fact]

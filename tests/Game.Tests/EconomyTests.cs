@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json;
 using GameServerStub;
 using Prime31;
@@ -52,8 +51,7 @@ public class EconomyTests : ProgramRun
 
 	/// <summary>
 	/// A returning guest's new run, to the map: the server's state file holds the guest (a new
-	/// player's state past level 1, seen today) as set here. As in a new process, no level
-	/// controller is left over from an earlier run.
+	/// player's state past level 1, seen today) as set here.
 	/// </summary>
 	void ReturningGuest(Action<PlayerState> set)
 	{
@@ -72,7 +70,6 @@ public class EconomyTests : ProgramRun
 			server.StateFile = Path.Combine(data, "server-state.json");
 			File.WriteAllText(server.StateFile, JsonSerializer.Serialize(new[] { guest }, new JsonSerializerOptions { IncludeFields = true }));
 		}
-		typeof(GameLevelController).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
 		Session.Start(server.Start(), data);
 		Assert.True(Host.RunUntil(() => Opened("GametypeDialog"), 10f));

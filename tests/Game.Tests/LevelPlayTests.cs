@@ -120,6 +120,7 @@ public class LevelPlayTests : ProgramRun
 		PlayLevelOneTutorial();
 
 		Tap("PauseButton");
+		Assert.True(Host.RunUntil(() => GameLevelController.Instance.paused && Time.timeScale == 0f, 2f));   // play stops under the dialog
 		TapIn<PauseDialog>("ResumeButton");
 		Assert.True(Host.RunUntil(() => !Opened("PauseDialog"), 2f));
 		Assert.False(GameLevelController.Instance.paused);

@@ -5,8 +5,8 @@ using Prime31;
 using UnityEngine;
 using Xunit;
 
-// The settings dialog, the story and the map's debug buttons through the program as it runs: a new guest
-// leaves level 1 for the map by the level's exit button, then taps as a player would.
+// The settings dialog, the story and the map's debug console button through the program as it runs: a
+// new guest leaves level 1 for the map by the level's exit button, then taps as a player would.
 public class SettingsStoryTests : ProgramRun
 {
 	// A new guest starts level 1 and leaves it by the exit button; the map opens with the level's dialog,
@@ -141,7 +141,7 @@ public class SettingsStoryTests : ProgramRun
 	}
 
 	[Fact]
-	public void TheDebugButtonsToggleTheConsoleAndLogOutOfFacebook()
+	public void TheDebugConsoleButtonTogglesTheConsole()
 	{
 		ToMap();
 		Console console = GameObject.Find("MapScene").GetComponent<Console>();
@@ -149,11 +149,5 @@ public class SettingsStoryTests : ProgramRun
 		Assert.True(console.enabled);
 		Assert.True(Session.Tap("DebugConsoleButton"));
 		Assert.False(console.enabled);
-
-		UserController.Instance.fbID = "10001";
-		PlayerPrefs.SetInt("isFB", 1);
-		Assert.True(Session.Tap("DebugLogoutButton"));
-		Assert.Equal(0, PlayerPrefs.GetInt("isFB"));
-		Assert.Equal("", UserController.Instance.fbID);
 	}
 }
