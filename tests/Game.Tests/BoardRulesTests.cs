@@ -86,6 +86,14 @@ public class BoardRulesTests : IDisposable
 		"o o o o o o o o o o o o",
 	};
 
+	// Plain's colours with no group to tap.
+	static readonly string[] Checkerboard = {
+		"1 2 1 2 1 2 1 2 1 2 - 2",
+		"2 1 2 1 2 1 2 1 2 1 2 1",
+		"1 2 1 2 1 2 1 2 1 2 1 2",
+		"2 1 2 1 2 1 2 1 2 1 2 1",
+	};
+
 	static readonly string[] SixRows = {
 		"o o o o o o o o o o A o",
 		"o o o o o o o o o o o o",
@@ -249,12 +257,7 @@ public class BoardRulesTests : IDisposable
 	[Fact]
 	public void ADialogTakesClicksOnceOpenedAndClosedGoesBackWhereItOpenedAndIsReset()
 	{
-		Load(Plain, new[] {
-			"1 2 1 2 1 2 1 2 1 2 - 2",
-			"2 1 2 1 2 1 2 1 2 1 2 1",
-			"1 2 1 2 1 2 1 2 1 2 1 2",
-			"2 1 2 1 2 1 2 1 2 1 2 1",
-		}, moves: 3);
+		Load(Plain, Checkerboard, moves: 3);
 		BuyBoosterDialog dialog = (BuyBoosterDialog)DialogsController.Instance.GetDialog("BuyBoosterDialog");
 		Vector3 rest = dialog.transform.localPosition;
 
@@ -337,12 +340,7 @@ public class BoardRulesTests : IDisposable
 	[Fact]
 	public void NewCubesArriveOneByOneAndAFullRowScrollsTheField()
 	{
-		Load(Plain, new[] {
-			"1 2 1 2 1 2 1 2 1 2 - 2",
-			"2 1 2 1 2 1 2 1 2 1 2 1",
-			"1 2 1 2 1 2 1 2 1 2 1 2",
-			"2 1 2 1 2 1 2 1 2 1 2 1",
-		});
+		Load(Plain, Checkerboard);
 		float rate = GameLevelController.Instance.generationTimeDelta;
 		Transform field = CubesController.Instance.ccm.transform;
 		float top = field.localPosition.y;
