@@ -54,8 +54,8 @@ public class StartJobsTests : ProgramRun
 
 		Assert.True(Host.RunUntil(LevelStarted, 15f));
 		Assert.Equal(1, GameLevelController.Instance.levelId);
-		Assert.Equal(12, GameController.Instance.levels.Count);
-		Assert.Equal(2, GameController.Instance.locations.Count);
+		Assert.Equal(101, GameController.Instance.levels.Count);
+		Assert.Equal(11, GameController.Instance.locations.Count);
 		Assert.True(GameController.Instance.boosters.ContainsKey("colorbomb"));
 		Assert.Equal(100, Config.score_perMove);
 		Assert.Equal(500, UserController.Instance.Coins);
