@@ -461,8 +461,7 @@ public class CubesController : MonoBehaviour
         originalCubes[indexInArray].go.transform.localPosition = GetCubePosition(originalCubes[indexInArray].indexOnField);
         originalCubes[indexInArray].depth = GetCubeDepth(originalCubes[indexInArray]);
         originalCubes[indexInArray].cubeManager = originalCubes[indexInArray].go.GetComponent<CubeManager>();
-        // Unlike CreateCubes this stores the list index, not the field index.
-        originalCubes[indexInArray].cubeManager.indexOnField = indexInArray;
+        originalCubes[indexInArray].cubeManager.indexOnField = index;
         // New cubes start dimmed; FixBoxesAlpha restores full opacity once they are in range.
         originalCubes[indexInArray].cubeManager.sprite.alpha = 0.3f;
 
@@ -1202,7 +1201,8 @@ public class CubesController : MonoBehaviour
             toCheck.Enqueue(neigbors[i]);
         }
 
-        // Assumes at least one neighbour; an empty queue here would throw on Dequeue.
+        if (toCheck.Count == 0) return (group.ToArray());
+
         do
         {
             int checkable = toCheck.Dequeue();
@@ -2039,7 +2039,7 @@ public class CubesController : MonoBehaviour
         }
 
         // get random
-        return (animalFields[UnityEngine.Random.Range(0, animalFields.Count - 1)]);
+        return (animalFields[UnityEngine.Random.Range(0, animalFields.Count)]);
     }
 
     /// <summary>
@@ -2109,7 +2109,7 @@ public class CubesController : MonoBehaviour
         // shuffle and look random target!
         while (animalFields.Count > 0)
         {
-            int rand = animalFields[UnityEngine.Random.Range(0, animalFields.Count - 1)];
+            int rand = animalFields[UnityEngine.Random.Range(0, animalFields.Count)];
             animalFields.Remove(rand);
 
             // check all under aniaml cubes
@@ -2188,7 +2188,7 @@ public class CubesController : MonoBehaviour
             return (-1);
 
         // target found!
-        return (magicFields[UnityEngine.Random.Range(0, magicFields.Count - 1)]);
+        return (magicFields[UnityEngine.Random.Range(0, magicFields.Count)]);
     }
 
     /// <summary>
@@ -2219,7 +2219,7 @@ public class CubesController : MonoBehaviour
             return (-1);
         }
 
-        return cubeForTarget[UnityEngine.Random.Range(0, cubeForTarget.Count - 1)];
+        return cubeForTarget[UnityEngine.Random.Range(0, cubeForTarget.Count)];
     }
 
     /// <summary>
@@ -2500,7 +2500,6 @@ public class CubesController : MonoBehaviour
             // Ice cubes are spared and only matching colours are cleared.
             if (GetCubeByField(i).type == CubeType.color && GetCubeByField(i).special != CubeSpecial.ice && GetCubeByField(i).boxManager != null && GetCubeByField(i).color == bommCube.color)
             {
-                GetCubeByField(i).boxManager.KillBox("colour_bomb", false);
                 if (GetCubeByField(i).special == CubeSpecial.none)
                 {
                     scored++;
@@ -2509,6 +2508,7 @@ public class CubesController : MonoBehaviour
                         scoredBonuses++;
                     }
                 }
+                GetCubeByField(i).boxManager.KillBox("colour_bomb", false);
             }
         }
 

@@ -310,9 +310,12 @@ public class HunterManager : MonoBehaviour {
 				// The target is picked again at launch because the animal chosen at the start may
 				// have moved or been freed while the hunter waited.
 				animalField = CubesController.Instance.GetRandomAnimalForDart(true);
-				// Breaking here leaves allowClick false and inAction true, since only
-				// DartMovingFinished or the else branch below clear them.
-				if(animalField < 0) break;
+				if(animalField < 0)
+				{
+					allowClick = true;
+					inAction = false;
+					break;
+				}
 				
 				dartSprite.gameObject.SetActiveSafeSelf(true);				
 				
@@ -1148,9 +1151,7 @@ public class HunterManager : MonoBehaviour {
 		
 		if(nears.Count > 0)
 		{
-			// The int Random.Range excludes its upper bound, so the last entry of nears is never
-			// picked, and with one entry index 0 is returned.
-			return nears[UnityEngine.Random.Range(0,nears.Count-1)];
+			return nears[UnityEngine.Random.Range(0,nears.Count)];
 		}
 		
 		return -1;
@@ -1353,11 +1354,11 @@ public class HunterManager : MonoBehaviour {
 			{
 				int foundedField = -1;
 				// Unity's int Random.Range excludes the upper bound, so rnd runs
-				// 1..multyProbability-1. Each weight below adds to sum in a fixed order, and the
+				// 1..multyProbability. Each weight below adds to sum in a fixed order, and the
 				// first bucket with rnd <= sum wins. Example: weights dart 2, snowball 3 give dart
 				// for rnd 1-2 and snowball for 3-5. Changing the order of the blocks changes which
 				// action each rnd value maps to.
-				int rnd = UnityEngine.Random.Range(1,multyProbability);
+				int rnd = UnityEngine.Random.Range(1,multyProbability + 1);
 				
 				int sum = 0;
 			

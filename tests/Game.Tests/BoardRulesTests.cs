@@ -131,6 +131,32 @@ public class BoardRulesTests : IDisposable
 		Assert.Equal(9, GameLevelController.Instance.movesLeft);
 	}
 
+	// A cube with no colour cube beside it is no match either, and the tap fails nowhere.
+	[Fact]
+	public void ACubeWithOnlyAnimalsBesideItIsNoMatch()
+	{
+		Load(new[] {
+			"o A o o o o o o o o o o",
+			"A o o o o o o o o o o o",
+			"o o o o o o o o o o o o",
+			"o o o o o o o o o o o o",
+		}, new[] {
+			"1 - 2 1 2 1 2 1 2 1 2 1",
+			"- 2 1 2 1 2 1 2 1 2 1 2",
+			"1 2 1 2 1 2 1 2 1 2 1 2",
+			"2 1 2 1 2 1 2 1 2 1 2 1",
+		});
+		var exceptions = new List<string>();
+		Application.RegisterLogCallback((message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); });
+
+		Tap(0);
+		Application.RegisterLogCallback(null);
+
+		Assert.Empty(exceptions);
+		Assert.Equal("1 A 2 1 2 1 2 1 2 1 2 1", Row(0));
+		Assert.Equal(10, GameLevelController.Instance.movesLeft);
+	}
+
 	[Fact]
 	public void AnIcyBlockHoldsWhatIsAboveAndFallsWholeOnceNothingHoldsIt()
 	{
@@ -309,6 +335,24 @@ public class BoardRulesTests : IDisposable
 		Assert.All(cleared, cube => Assert.Equal(CubeType.empty, cube.type));
 		Assert.All(kept, cube => Assert.Equal(CubeType.color, cube.type));
 		Assert.Equal(cleared.Length * Config.score_perBombGem, Score);
+	}
+
+	// A netted cube of the colour bomb's colour only loses its net: it stays, and scores no bomb gem.
+	[Fact]
+	public void AColourBombOnlyTakesTheNetOffANettedCube()
+	{
+		string[] oneColour = Enumerable.Repeat("1 1 1 1 1 1 1 1 1 1 1 1", 6).ToArray();
+		oneColour[0] = "1 1 1 1 1 1 1 1 1 1 - 1";
+		string[] layout = (string[])SixRows.Clone();
+		layout[5] = "o o o o o n o o o o o o";
+		Load(layout, oneColour, bomb: Boosters.colorbomb);
+		Cube net = At(65);
+		int gems = Enumerable.Range(48, 24).Count(i => At(i).type == CubeType.color && At(i).special == CubeSpecial.none);
+
+		Tap(Enumerable.Range(0, 72).Single(i => At(i).type == CubeType.bomb));
+
+		Assert.Equal(new object[] { CubeType.color, CubeSpecial.none }, new object[] { net.type, net.special });
+		Assert.Equal(gems * Config.score_perBombGem, Score);
 	}
 
 	// The hunter acts after the board settles when the level's poacher activity roll passes; each
