@@ -3,8 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Fill meter for the score. The sprite fill is normalised to star3, so a full capsule means the
-/// third star's score, not maxScore.
+/// Fill meter for the score. The sprite fill is normalised to maxScore, the scale the star markers
+/// sit on, so a full capsule means maxScore.
 /// </summary>
 public class CapsuleManager : MonoBehaviour {
 
@@ -64,9 +64,9 @@ public class CapsuleManager : MonoBehaviour {
         // after Init is called are picked up.
         yield return new WaitForSeconds(0.1f);
 
-        // Fill per point of score. For example, star3 = 2000 gives 0.0005, so 2000 points fills
-        // the sprite completely. A zero star3 divides by zero.
-        scoreToFillAmount = 1f / star3;
+        // Fill per point of score. For example, maxScore = 2000 gives 0.0005, so 2000 points fills
+        // the sprite completely. A zero maxScore divides by zero.
+        scoreToFillAmount = 1f / maxScore;
 
         float capsuleSize = backgroundGO.transform.localScale.x;
         // Maps a threshold onto the capsule width. For example, width 400, star1 = 500 and

@@ -419,8 +419,8 @@ public class GiftLineManager : MonoBehaviour {
 			}
 
 			string hours = string.Empty;
-			// 3725 seconds gives minutes 62, then hours 1 with minutes 2, shown as 1:2:05. Only
-			// the seconds are zero-padded.
+			// 3725 seconds gives minutes 62, then hours 1 with minutes 2, shown as 1:02:05. The
+			// seconds, and the minutes once hours are shown, are zero-padded.
 			int minutes = (int) (seconds / 60);
 			int ms = seconds - minutes * 60;
 			string msS = ms.ToString();
@@ -433,7 +433,7 @@ public class GiftLineManager : MonoBehaviour {
 				minutes -= Mathf.FloorToInt ((float) (minutes / 60)) * 60;
 			}
 
-			buttonTitle.postFixValue = hours + minutes.ToString() + ":" + msS;
+			buttonTitle.postFixValue = hours + minutes.ToString(hours.Length > 0 ? "00" : "0") + ":" + msS;
 			buttonTitle.Localize();
 			
 		}

@@ -241,18 +241,17 @@ public class GiftsController : MonoBehaviour
 			
 			gift.name = giftName;
 			
-			gift.fromFriend = GameController.Instance.GetFriend(gift.fromFBID);
-			
 			gifts.Add(gift);
 			
-			// Unknown senders are added as installed friends so later lookups by id find them;
-			// GetFriend above ran before this, so fromFriend may not be this new entry.
+			// Unknown senders are added as installed friends so the lookup below and later ones by id find them.
 			if (!GameController.Instance.friends.ContainsKey(gift.fromFBID))
 			{
 				Friend friend = new Friend(gift.fromFBID, gift.fromFBNAME);
 				friend.installed = true;
 				GameController.Instance.friends.Add(gift.fromFBID, friend);
 			}
+			
+			gift.fromFriend = GameController.Instance.GetFriend(gift.fromFBID);
 		}
 		
 		// The icon count is updated even when every request was filtered out, showing 0.

@@ -368,12 +368,12 @@ public class GiftsDialog : DialogsParent
         if(initedGifts.Count == 0)
             return true;
 
+        // A different number of lines and gifts, either way, is a difference.
+        if (initedGifts.Count != GiftsController.Instance.gifts.Count)
+            return true;
+
         for (int i = 0; i < initedGifts.Count; i++)
         {
-            // More lines than gifts means gifts were removed. Fewer lines than gifts is not
-            // detected here, since only the existing lines are compared.
-            if (i >= GiftsController.Instance.gifts.Count)
-                return true;
             // Sender id and gift name are joined into one key for comparison.
             if (initedGifts[i].gift.fromFBID + initedGifts[i].gift.name != GiftsController.Instance.gifts[i].fromFBID + GiftsController.Instance.gifts[i].name)
                 return true;

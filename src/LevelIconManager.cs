@@ -187,7 +187,7 @@ public class LevelIconManager : MonoBehaviour
 	/// </summary>
 	private void InitPositionsToScreen()
 	{
-		float multy = GameController.Instance.screenHeight / this.guiResolution;
+		float multy = GameController.Instance.screenHeight / (float)this.guiResolution;
 		
 		Vector3 empty = new Vector3(0, 0, 0);
 		

@@ -243,6 +243,9 @@ public class TutorialPanelManager : MonoBehaviour
             case "Tutorial34Step1Action":
                 Tutorial34Step1Action ();
                 break;
+            case "Tutorial34Step2Action":
+                Tutorial34Step2Action ();
+                break;
             case "Tutorial41Step2":
                 StartCoroutine (Tutorial41Step2 ());
                 break;
@@ -914,7 +917,7 @@ public class TutorialPanelManager : MonoBehaviour
         position.y += CubesController.Instance.ccm.transform.localPosition.y;
         position.z = -10;
         tutorial21Boxes.transform.localPosition = position;      
-        float multy = GameController.Instance.cubeSize / 27;
+        float multy = GameController.Instance.cubeSize / 27f;
         Debug.Log ("GameController.Instance.cubeSize = " + GameController.Instance.cubeSize + " || GameController.Instance.dialogsMulty = " + GameController.Instance.dialogsMulty
         + " || m = " + multy
         );

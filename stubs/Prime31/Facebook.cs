@@ -2,7 +2,8 @@
 // Login opens a session for the test identity in a small settings file (Prime31/facebook.json beside
 // the program, or the file named by the FACEBOOK_STANDIN_FILE environment variable) and raises
 // sessionOpenedEvent, or raises loginFailedEvent when the file has no "id". getMe and graphRequest
-// answer from that file's small social graph; deleted app requests stay gone until the engine resets.
+// answer from that file's small social graph, read again when the file changes (new app requests come
+// in while the game runs); deleted app requests stay gone until the engine resets.
 // The game request and share dialogs are recorded in FacebookStandIn, nothing is sent.
 // Events and callbacks come at the next frame through Host.Post, as the native plugin answers later.
 using System;
@@ -205,6 +206,7 @@ namespace Prime31
 		internal static readonly List<string> permissions = new List<string>();
 		static readonly HashSet<string> deletedRequests = new HashSet<string>();
 		static JsonElement? graph;
+		static DateTime graphWritten;
 
 		static FacebookStandIn()
 		{
@@ -227,13 +229,15 @@ namespace Prime31
 			return path;
 		}
 
-		/// <summary>The settings file, read once after each engine reset.</summary>
+		/// <summary>The settings file, read after each engine reset and again whenever it has changed.</summary>
 		internal static JsonElement Graph()
 		{
-			if (graph == null)
+			DateTime written = File.GetLastWriteTimeUtc(SettingsPath());
+			if (graph == null || written != graphWritten)
 			{
 				using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(SettingsPath())))
 					graph = doc.RootElement.Clone();
+				graphWritten = written;
 			}
 			return graph.Value;
 		}

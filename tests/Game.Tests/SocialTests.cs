@@ -277,6 +277,41 @@ public class SocialTests : ProgramRun
 	}
 
 	[Fact]
+	public void AGiftFromSomeoneNotAFriendIsListedUnderTheirName()
+	{
+		FacebookSettings(settings => settings["appRequests"].AsArray().Add(JsonNode.Parse(
+			"{ \"id\": \"500000000000003_100000000000010\", \"from\": { \"id\": \"100000000000009\", \"name\": \"Pat\" }, \"data\": \"{\\\"data\\\": {\\\"gift\\\": \\\"life\\\"} }\" }")));
+		FacebookPlayer(Me, 3, 1500);
+		SignInToMap();
+
+		Tap("GiftsButton");
+		Tap("ReceivedTab");
+		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GiftsDialog>()[0].clickAllowed, 5f));
+		Assert.Equal(new[] { "From Sam", "From Alex", "From Pat" }, UnityEngine.Object.FindObjectsOfType<GiftLineManager>().Select(line => line.title.text));
+	}
+
+	// A gift that the refresh brings after the received list was first shown is listed when it is shown again.
+	[Fact]
+	public void TheReceivedListShownAgainHoldsAGiftThatCameSince()
+	{
+		FacebookSettings(settings => settings["appRequests"].AsArray().RemoveAt(1));
+		FacebookPlayer(Me, 3, 1500);
+		SignInToMap();
+		Tap("GiftsButton");
+		Tap("ReceivedTab");
+		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GiftLineManager>().Length == 1, 5f));
+		Tap("CloseButton");
+		Assert.True(Host.RunUntil(OnMap, 2f));
+
+		FacebookSettings(settings => { });
+		Assert.True(Host.RunUntil(() => GiftsController.Instance.gifts.Count == 2, 60f));
+		Tap("GiftsButton");
+		Tap("ReceivedTab");
+		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<GiftsDialog>()[0].clickAllowed, 5f));
+		Assert.Equal(new[] { "From Sam", "From Alex" }, UnityEngine.Object.FindObjectsOfType<GiftLineManager>().Select(line => line.title.text));
+	}
+
+	[Fact]
 	public void LikeOpensTheGamesPage()
 	{
 		FacebookPlayer(Me, 3, 1500);
