@@ -50,8 +50,8 @@ public class BoosterIngameIconManager : MonoBehaviour {
 			avaiable = true;
 			
 		}
-		// The count is captured once here; OnClick spends a booster only while the live count
-		// still equals this snapshot.
+		// The count is captured here and again after each use; OnClick spends a booster only while
+		// the live count still equals this snapshot.
 		startUserCount = GameController.Instance.boosters[boosterName.ToString()].userCount;
 	}
 
@@ -121,9 +121,10 @@ public class BoosterIngameIconManager : MonoBehaviour {
 		// other case, including a count of 0, the buy dialog opens instead.
 		if(GameController.Instance.boosters[boosterName.ToString()].userCount > 0 && startUserCount == GameController.Instance.boosters[boosterName.ToString()].userCount) {
 			ServerController.Instance.UseBooster(boosterName.ToString());
-			// The local count is decremented right after the server call, and the counter label is
-			// refreshed from it before the effect runs.
+			// The local count is decremented right after the server call, and the snapshot and the
+			// counter label are refreshed from it before the effect runs.
 			GameController.Instance.boosters[boosterName.ToString()].userCount--;
+			startUserCount = GameController.Instance.boosters[boosterName.ToString()].userCount;
 			infoManager.Count = GameController.Instance.boosters[boosterName.ToString()].userCount;
 			DoAction();
 		} else {

@@ -965,7 +965,7 @@ public class CubesController : MonoBehaviour
         // Visible means within the last visibleRows rows of the field.
         int pos = cubesOnField.Count - 12 * GameLevelController.Instance.visibleRows;
 
-        if (index > pos)
+        if (index >= pos)
         {
             return (true);
         }
@@ -1866,7 +1866,7 @@ public class CubesController : MonoBehaviour
             do
             {
                 distance += direction;
-            } while (GetCubeByField(startIndex + distance).type == CubeType.empty && ((int)Mathf.Floor((startIndex + distance + 1) / 12) == currentRow));
+            } while (GetCubeByField(startIndex + distance).type == CubeType.empty && ((int)Mathf.Floor((startIndex + distance) / 12f) == currentRow));
 
             if (Mathf.Abs(distance) < Mathf.Abs(maxDistance))
             {
@@ -2777,6 +2777,7 @@ public class CubesController : MonoBehaviour
                 else
                 {
                     Debug.LogWarning("[CubesController] [SetFirstBoosters] Error. Cannot get index for booster (colorBombBoost)");
+                    if (indexOnField < 0) break;
                 }
             }
             while (rowsBeforeBoomb > 7);
@@ -2800,6 +2801,7 @@ public class CubesController : MonoBehaviour
                 else
                 {
                     Debug.LogWarning("[CubesController] [SetFirstBoosters] Error. Cannot get index for booster (radiusBombBoost)");
+                    if (indexOnField < 0) break;
                 }
             }
             while (rowsBeforeBoomb > 7);
@@ -2823,6 +2825,7 @@ public class CubesController : MonoBehaviour
                 else
                 {
                     Debug.LogWarning("[CubesController] [SetFirstBoosters] Error. Cannot get index for booster (starBombBoost)");
+                    if (indexOnField < 0) break;
                 }
             }
             while (rowsBeforeBoomb > 7);

@@ -516,6 +516,9 @@ public class HunterManager : MonoBehaviour {
 				else
 				{
 					snowBallSprite.gameObject.SetActiveSafeSelf(false);
+					
+					allowClick = true;
+					inAction = false;
 				}
 			}
 		} while(sAnimation.isPlaying == true);
@@ -728,11 +731,15 @@ public class HunterManager : MonoBehaviour {
 			else
 			{
 				UnityEngine.Debug.LogError("[HunterManager] [TourchMovingFinished] Sorry. Animal is free now...");	
+				allowClick = true;
+				inAction = false;
 			}
 		}
 		else
 		{
 			UnityEngine.Debug.LogError("[HunterManager] [TourchMovingFinished] No animal manager at field [" + animalField + "]");	
+			allowClick = true;
+			inAction = false;
 		}
 	}
 	
@@ -1115,7 +1122,7 @@ public class HunterManager : MonoBehaviour {
 		if(rowCube - colRadius < 0) colRadius = rowCube;
 		
 		int rowRadius = radius;
-		if(rowCube + rowRadius > CubesController.Instance.fieldWidthCubes - 1) rowRadius = rowCube;
+		if(rowCube + rowRadius > CubesController.Instance.fieldWidthCubes - 1) rowRadius = CubesController.Instance.fieldWidthCubes - 1 - rowCube;
 		
 		int start = field - radius*CubesController.Instance.fieldWidthCubes - colRadius;
 		if(start < min) start = min;
@@ -1138,6 +1145,7 @@ public class HunterManager : MonoBehaviour {
 			
 			if(count >= width)
 			{
+				count = 0;
 				percolumn++;
 				
 				index = start + percolumn*CubesController.Instance.fieldWidthCubes;

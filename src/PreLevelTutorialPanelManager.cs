@@ -681,6 +681,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour {
 
 		// Brings the overlay forward from the z of -100 set in Start to -2 for the map.
 		this.transform.localPosition = new Vector3(0 ,0 , -2);
+		this.OnClickAction = "Tutorial2mapStep1Action2";
 	}
 	
 	/// <summary>

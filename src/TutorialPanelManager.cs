@@ -991,8 +991,8 @@ public class TutorialPanelManager : MonoBehaviour
 
     private IEnumerator Tutorial21Step3continue()
     {
-        OnClickAction = "close";
         yield return new WaitForSeconds (0.8f);
+        OnClickAction = "close";
         background.enabled = true;
 
         int targetField = 52;

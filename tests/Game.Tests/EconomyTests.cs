@@ -159,7 +159,7 @@ public class EconomyTests : ProgramRun
 	[Fact]
 	public void InLevelBoostersAreUsedFromStockAndBoughtWithCashWhenOut()
 	{
-		ReturningGuest(guest => { guest.MaxLevel = 9; guest.Boosters["scissors"] = 0; });
+		ReturningGuest(guest => { guest.MaxLevel = 9; guest.Boosters["scissors"] = 0; guest.Boosters["boomerang"] = 2; });
 		PlayLevel(9);
 		Assert.True(Host.RunUntil(() => InLevel(9) && !GameLevelController.Instance.paused && GameLevelController.Instance.touchAllowed, 15f));
 		Assert.True(Host.RunUntil(() => UnityEngine.Object.FindObjectsOfType<BoosterIngameIconManager>().Single(booster => booster.boosterName == Boosters.antiice).avaiable, 2f));
@@ -178,6 +178,14 @@ public class EconomyTests : ProgramRun
 		Assert.Equal(5 - 3, UserController.Instance.Cash);
 		Assert.Equal("2", GameController.Instance.cashButton.label.text);
 		Assert.Equal(0, Player.Boosters["scissors"]);
+		Assert.False(Opened("BuyBoosterDialog"));
+
+		// A second booster from stock is used as the first was, once the first one's effect is over.
+		Assert.True(Session.Tap("BoomerangBooster"));
+		Assert.True(Host.RunUntil(() => Player.Boosters["boomerang"] == 1, 2f));
+		Assert.True(Host.RunUntil(() => GameLevelController.Instance.boomerangAllowed && !GameLevelController.Instance.paused, 10f));
+		Assert.True(Session.Tap("BoomerangBooster"));
+		Assert.True(Host.RunUntil(() => Player.Boosters["boomerang"] == 0, 2f));
 		Assert.False(Opened("BuyBoosterDialog"));
 	}
 
