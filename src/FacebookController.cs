@@ -558,10 +558,8 @@ public class FacebookController : MonoBehaviour
 
     private void OnDestroy()
     {
-        if(UserController.Instance.isFB){
-            FacebookManager.sessionOpenedEvent -= OnFacebookUserAuthenticated;        
-            FacebookManager.loginFailedEvent -= FBloginFailedEvent;
-        }
+        FacebookManager.sessionOpenedEvent -= OnFacebookUserAuthenticated;        
+        FacebookManager.loginFailedEvent -= FBloginFailedEvent;
         if (instance == this)
         {
             // Clear singleton instance if it is this object

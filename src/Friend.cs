@@ -255,8 +255,9 @@ public class Friend : MyNullable
             {
                 this.OnInit(this);
             }
-            catch
+            catch (Exception e)
             {
+                Debug.LogError("[Friend] [SetPictureU] OnInit handler error: " + e.Message);
             }
         }
     }
@@ -340,8 +341,9 @@ public class Friend : MyNullable
                     {
                         this.OnInit(this);
                     }
-                    catch
+                    catch (Exception e)
                     {
+                        Debug.LogError("[Friend] [Refresh] OnInit handler error: " + e.Message);
                     }
                 }
             }
@@ -380,6 +382,7 @@ public class Friend : MyNullable
             if (scorePart.Length < 2)
             {
                 Debug.LogError("[Friend] [ParseHighScores] scores data error. Part["+i+"] = [" + scoresParts[i]+"]");
+                lvlPos++;
                 continue;
             }
 

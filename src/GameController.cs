@@ -179,7 +179,7 @@ public class GameController : MonoBehaviour
 		float totalWait = 0;
 		while(!internetConnected) {
 			yield return new WaitForSeconds(.1f);
-			totalWait += Time.deltaTime;
+			totalWait += .1f;
 			if(totalWait > 2) break;
 		}
 		
@@ -582,7 +582,7 @@ public class GameController : MonoBehaviour
 				Debug.Log("[GameController] [GetBackgroundIfNeeded] downloadUrl: " + tmpNowDownloading);
 				
 				try {
-					WWWSingleton.Instance.RunRequestGetBytes(tmpNowDownloading, SaveBytes);
+					WWWSingleton.Instance.RunRequestGetBytes(tmpNowDownloading, SaveBytesAs(downloadSourceType, downloadSourceName));
 				} catch(Exception ex) {
 					Debug.LogWarning("[GameController] [GetBackgroundIfNeeded] Error. Image [" + tmpNowDownloading + "] not downloaded. Error message: " + ex.Message);
 				}
@@ -637,7 +637,7 @@ public class GameController : MonoBehaviour
 				if(!File.Exists(mapPicturesPath)) {
 					string tmpNowDownloading = downloadUrl + downloadSourceName;
 					try {
-						WWWSingleton.Instance.RunRequestGetBytes(tmpNowDownloading, SaveBytes);
+						WWWSingleton.Instance.RunRequestGetBytes(tmpNowDownloading, SaveBytesAs(downloadSourceType, downloadSourceName));
 					} catch(Exception ex) {
 						Debug.LogWarning("[GameController] [GetLevelBackgroundIfNeeded] Error. Image [" + tmpNowDownloading + "] not downloaded. Error message: " + ex.Message);
 					}
@@ -663,7 +663,7 @@ public class GameController : MonoBehaviour
 			string tmpNowDownload = downloadUrl + downloadSourceName;
 			
 			try {
-					WWWSingleton.Instance.RunRequestGetBytes(tmpNowDownload, SaveBytes);
+					WWWSingleton.Instance.RunRequestGetBytes(tmpNowDownload, SaveBytesAs(downloadSourceType, downloadSourceName));
 			} catch(Exception ex) {
 				Debug.LogWarning("[GameController] [GetLevelBackgroundIfNeeded] Error. Image [" + tmpNowDownload + "] not downloaded. Error message: " + ex.Message);
 			}
@@ -672,6 +672,15 @@ public class GameController : MonoBehaviour
 		}
 	}
 	
+	
+	// Another download may start before this one ends, so each keeps its own folder and file name.
+	private EventHandlerWWWBytes SaveBytesAs(string sourceType, string sourceName) {
+		return delegate(byte[] bytes) {
+			downloadSourceType = sourceType;
+			downloadSourceName = sourceName;
+			SaveBytes(bytes);
+		};
+	}
 	
 	public void SaveBytes(byte[] bytes) {
 		Debug.Log("[GameController] [SaveBytes]");

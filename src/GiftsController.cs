@@ -204,9 +204,9 @@ public class GiftsController : MonoBehaviour
 				continue;
 			}
 			
-			if (giftDataJSON["data"].type != JSONObject.Type.OBJECT)
+			if (giftDataJSON["data"] == null || giftDataJSON["data"].type != JSONObject.Type.OBJECT)
 			{
-				Debug.LogWarning("[GiftsController] [UpdateGifts] JSON data Error. giftdata[data].type = " + giftDataJSON["data"].type);
+				Debug.LogWarning("[GiftsController] [UpdateGifts] JSON data Error. giftdata[data] is NULL or is not object");
 				continue;
 			}
 			

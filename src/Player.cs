@@ -137,7 +137,7 @@ public class Player : MonoBehaviour
 			// Names are capped at 11 characters.
 			nameText.text = Common.StringMaxLength(friend.friend.firstName, 11, string.Empty);
 		}
-		else
+		else if (nameText)
 		{
 			nameText.text = string.Empty;
 		}
@@ -188,6 +188,10 @@ public class Player : MonoBehaviour
 		avatar.material = newMaterial;
 		avatar.material.mainTexture = defTexture;
 		
+		if (avatarCallback != null)
+		{
+			this.friend.friend.RemoveListener(avatarCallback);
+		}
 		avatarCallback = null;
 		
 		button.SetType("none");

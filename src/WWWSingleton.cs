@@ -96,7 +96,7 @@ public class WWWSingleton : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// On failure nothing happens: no log, no dialog and no callback.
+	/// On failure the connection-problem dialog is shown, as for strings; the callback does not run.
 	/// </summary>
 	private IEnumerator RunRequestCoroutineGetBytes(string url, EventHandlerWWWBytes callback)
 	{
@@ -109,6 +109,14 @@ public class WWWSingleton : MonoBehaviour
 			{
 				callback(www.bytes);
 			}
+		}
+		else
+		{
+			DialogsController.Instance.HideLoading();
+			ConnectionProblemDialog dialog = DialogsController.Instance.GetDialog("ConnectionProblemDialog") as ConnectionProblemDialog;
+			dialog.title = "Dialogs.System.TitleConnectionProblem";
+			dialog.message = "Dialogs.System.DescriptionConnectionProblem";
+			DialogsController.Instance.Show(dialog.gameObject, false);
 		}
 	}
 	

@@ -118,4 +118,32 @@ public class StartJobsTests : ProgramRun
 		}
 		Assert.Equal(new[] { "Start" }, loaded);
 	}
+
+	[Fact]
+	public void MapAndLevelBackgroundsDownloadingTogetherAreSavedEachUnderItsOwnName()
+	{
+		StartToSignInChoice();
+		PlayAsGuest();
+		Assert.True(Host.RunUntil(LevelStarted, 15f));
+
+		GameController.Instance.GetBackgroundIfNeeded();
+		GameController.Instance.GetLevelBackgroundIfNeeded(0, 3);
+		Host.Run(1f);
+
+		string size = retinaProAtlasController.realDeviceName;
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(data, "map_09_2014", size, "map04.jpg")));
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(data, "levels", size, "zone-3.jpg")));
+	}
+
+	[Fact]
+	public void AMapBackgroundThatFailsToDownloadShowsTheConnectionProblem()
+	{
+		StartToSignInChoice();
+		PlayAsGuest();
+		Assert.True(Host.RunUntil(LevelStarted, 15f));
+
+		server.Stop();
+		GameController.Instance.GetBackgroundIfNeeded();   // as after each level
+		Assert.True(Host.RunUntil(() => Opened("ConnectionProblemDialog"), 5f));
+	}
 }
