@@ -106,16 +106,20 @@ public class BuyMovesDialog : DialogsParent
         }
         else
         {
-            if(GameController.Instance.boosters[boosterName].cashPrice <= UserController.Instance.Cash)
+            if(callback != null || GameController.Instance.boosters[boosterName].cashPrice <= UserController.Instance.Cash)
             {
                 GameLevelController.Instance.PauseByDialog(this, false);
                 // Cash is taken locally before the server confirms; BuyMovesSuccess runs on
-                // OnBusterBought.
-                UserController.Instance.Cash -= GameController.Instance.boosters[boosterName].cashPrice;
+                // OnBusterBought. A press while that reply is still awaited (the button is back
+                // after the timeout) only waits for it again.
+                if(callback == null)
+                {
+                    UserController.Instance.Cash -= GameController.Instance.boosters[boosterName].cashPrice;
 
-                callback = new EventHandler(BuyMovesSuccess);
-                ServerController.Instance.OnBusterBought += callback;
-                ServerController.Instance.BuyBooster(boosterName);
+                    callback = new EventHandler(BuyMovesSuccess);
+                    ServerController.Instance.OnBusterBought += callback;
+                    ServerController.Instance.BuyBooster(boosterName);
+                }
 
                 StartCoroutine(ShowLoadingIcon());
                 movesButtonCollider.enabled = false;

@@ -56,9 +56,9 @@ public class DialogsController : MonoBehaviour {
 	
 	public GameObject GetOpenedDialogObject(string name)
 	{
-		// Returns an object only when the name is both listed as open and among the created
-		// dialogs.
-		if( IsDialogOpened( name ) == false )
+		// Returns an object only when the name is among the created dialogs and its instance
+		// (listed as open under the clone's name) is open.
+		if( IsDialogOpened( name + "(Clone)" ) == false )
 			return null;
 		if( dialogsList.ContainsKey( name ) == false )
 			return null;
@@ -292,9 +292,9 @@ public class DialogsController : MonoBehaviour {
 				
 				if (UserController.Instance.maxLevel > 1) {
 					DailyBonusDialog dailyBonusDialog = Instance.GetDialog("DailyBonusDialog") as DailyBonusDialog;
-					// If the level result was shown just above, Show turns this away because a
-					// dialog is already open.
-					Instance.Show(dailyBonusDialog.gameObject);
+					// Shown over the level result when that was shown just above, so the bonus is
+					// not lost.
+					Instance.Show(dailyBonusDialog.gameObject, true);
 				}
 			}
 		}

@@ -11,6 +11,7 @@ public class FinishLevelDialog : MonoBehaviour {
 
     public Vector3 defaultLocalPosition;
     bool sizeInited = false;
+    string baseTitle;
 
     void InitPosition() {
         Debug.Log("InitPosition");
@@ -22,8 +23,9 @@ public class FinishLevelDialog : MonoBehaviour {
         Debug.Log("DialogOpened");
         this.transform.localPosition = this.defaultLocalPosition;
 		
-        // Appends to the current text on every open.
-        this.title.text += " "+this.levelID;
+        // Appends the level number to the title as it was before the first open.
+        if (this.baseTitle == null) this.baseTitle = this.title.text;
+        this.title.text = this.baseTitle + " "+this.levelID;
 		
 		if (this.stars > 0) {
 			this.starsSprite.spriteName = "level_results_"+this.stars+"_stars";

@@ -166,7 +166,7 @@ public class GiftLineManager : MonoBehaviour {
 		}
 		
 		// Polls every 0.1 seconds. An error is logged at 10 seconds, and at 20 seconds the
-		// coroutine stops without re-enabling clicks or deleting the gift.
+		// coroutine stops without deleting the gift; the rows take clicks again.
 		int respCounter = 0;
 		while (GiftsController.Instance.getGiftResponce != true) {
 			yield return new WaitForSeconds(0.1f);
@@ -177,6 +177,7 @@ public class GiftLineManager : MonoBehaviour {
 				
 			if (respCounter == 200) {
 				Debug.LogError ("[GiftLineManager] [GetGift] error. No responce from server. 2");
+				dialog.clickAllowed = true;
 				yield break;
 			}
 		}

@@ -155,6 +155,7 @@ public class LevelDialog : DialogsParent
 		if(star3 != null) star3.spriteName = "level_star_3_off";
 		if(photoSprite != null) photoSprite.spriteName = "level_dialog_photo";
 
+		isLevelTutorial = false;
 		if (mode == "prelevel")
 		{
 			// These prelevel levels run tutorials with free boosters. The same ids start tutorials
@@ -399,23 +400,23 @@ public class LevelDialog : DialogsParent
 
 	/// <summary>
 	/// Charges again for boosters that are still selected. It is the counterpart of the refund in
-	/// ResetDialog.
+	/// ResetDialog, and like it leaves a tutorial level's free boosters out.
 	/// </summary>
 	public void ReselectBoosters()
 	{
-		if(addMovesBooster.selected)
+		if(addMovesBooster.selected && !isLevelTutorial)
 		{
 			UserController.Instance.Coins -= GameController.Instance.boosters["addmoves"].coinsPrice;
 		}
-		if(bombBooster.selected)
+		if(bombBooster.selected && !isLevelTutorial)
 		{
 			UserController.Instance.Coins -= GameController.Instance.boosters["radiusbomb"].coinsPrice;
 		}
-		if(colorBombBooster.selected)
+		if(colorBombBooster.selected && !isLevelTutorial)
 		{
 			UserController.Instance.Coins -= GameController.Instance.boosters["colorbomb"].coinsPrice;
 		}
-		if(starBombBooster.selected)
+		if(starBombBooster.selected && !isLevelTutorial)
 		{
 			UserController.Instance.Coins -= GameController.Instance.boosters["starbomb"].coinsPrice;
 		}

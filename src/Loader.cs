@@ -71,7 +71,7 @@ public class Loader : MonoBehaviour
 		}
 
 		// Scene defaults to "map"; the object name then overrides it, and the map start dialogs
-		// are only queued while it is still "map", before the StartScene check.
+		// are only queued while it is still "map" and this is not the start scene.
 		GameController.Instance.sceneName = "map";
 		GameController.Instance.startingLevel = false;
 		
@@ -86,7 +86,7 @@ public class Loader : MonoBehaviour
 			GameController.Instance.sceneName = "promo";
 		}
 		
-		if (GameController.Instance.sceneName == "map")
+		if (GameController.Instance.sceneName == "map" && gameObject.name != "StartScene")
 		{
 			StartCoroutine(DialogsController.Instance.ShowMapStartDialogs());
 		}

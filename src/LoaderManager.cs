@@ -16,6 +16,7 @@ public class LoaderManager : MonoBehaviour {
 	
 	// Нужно для loader of something ...
 	private string _additionalInfo;
+	private Vector3 cancelButtonPosition;
 	/// <summary>
 	/// Write-only; every assignment reapplies the cancel button settings.
 	/// </summary>
@@ -36,6 +37,7 @@ public class LoaderManager : MonoBehaviour {
 		// Backdrop stays hidden until screen size is applied in InitBackground.
 		backtone.enabled = false;
 		
+		cancelButtonPosition = cancelButton.transform.localPosition;
 		RefreshSettings();
 	}
 	
@@ -84,8 +86,8 @@ public class LoaderManager : MonoBehaviour {
 		// loader is still active.
 		if (_additionalInfo == "withcancel") {
 			NGUITools.SetActive(cancelButton, true);
-			// Multiplies the current position, so each extra show scales it again.
-			cancelButton.transform.localPosition *= GameController.Instance.dialogsMulty;
+			// Scales the position the button had in the scene, so every show puts it in the same place.
+			cancelButton.transform.localPosition = cancelButtonPosition * GameController.Instance.dialogsMulty;
 		}
 		if (_additionalInfo == "withcanceltimeout") {
 			StartCoroutine(EnableCancelButtonTimeout(10f));
@@ -96,7 +98,7 @@ public class LoaderManager : MonoBehaviour {
 		yield return new WaitForSeconds(time);
 		if (this.isActiveAndEnabled) {
 			NGUITools.SetActive(cancelButton, true);
-			cancelButton.transform.localPosition *= GameController.Instance.dialogsMulty;
+			cancelButton.transform.localPosition = cancelButtonPosition * GameController.Instance.dialogsMulty;
 		}
 	}
 	

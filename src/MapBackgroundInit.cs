@@ -106,8 +106,9 @@ public class MapBackgroundInit : MonoBehaviour
 				textureSizeY = ySize;
 			}
 			
-			// The extra -1 makes neighbouring textures overlap by a pixel, which hides the seams.
-			int positionX = - GameController.Instance.screenWidth/2 + textureSizeX * i - 1; // we just make 'seems' between sprites
+			// Each texture starts a pixel before the one before it ends, so neighbours overlap by a
+			// pixel, which hides the seams.
+			int positionX = - GameController.Instance.screenWidth/2 + (textureSizeX - 1) * i - 1; // we just make 'seems' between sprites
 			
 			backgroundSprite[i].transform.localPosition = new Vector3(positionX, 0f, i);
 		}

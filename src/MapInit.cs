@@ -375,7 +375,7 @@ public class MapInit : MonoBehaviour
         // Loads tiles outward from the selected one, first in one direction and then in the other,
         // one per frame.
         int direction = 1;
-        if (placeHolderPosition.y < currentBackgroundPosition){
+        if (placeHolderPosition.x + _mapXDelta * _placeHoldersMulty < currentBackgroundPosition){
             direction = -1;
         }
 

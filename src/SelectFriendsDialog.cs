@@ -35,7 +35,7 @@ public class SelectFriendsDialog : DialogsParent
 	
 	private bool gridInited;
 	
-	private List<FriendBoxManager> friendsBoxes;
+	private List<FriendBoxManager> friendsBoxes = new List<FriendBoxManager>();
 	
 	private bool searchMode;
 	private string originalSearchText;
@@ -169,7 +169,10 @@ public class SelectFriendsDialog : DialogsParent
 			RandomizeFriendsList();
 		}
 		
+		// A newer run (a search changed the list meanwhile) has taken over the rows; this one stops.
+		List<string> ids = friendstoShow;
 		yield return new WaitForEndOfFrame();
+		if(ids != friendstoShow) yield break;
 		
 		friendsBoxes = new List<FriendBoxManager>();
 		int counter = 0;
@@ -211,6 +214,7 @@ public class SelectFriendsDialog : DialogsParent
 					bar.scrollValue = 0.001f;
 					
 					yield return new WaitForEndOfFrame();
+					if(ids != friendstoShow) yield break;
 					counter = 0;
 				}
 			}

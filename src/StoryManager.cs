@@ -230,7 +230,8 @@ public class StoryManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Also sets resource; ShowSlide reads it. Only slide one is checked in either place.
+    /// Also sets resource; ShowSlide reads it. Resources are checked by slide one, saved files by
+    /// all three slides.
     /// </summary>
     private bool isResourcesReady()
     {
@@ -246,7 +247,9 @@ public class StoryManager : MonoBehaviour {
         pathToFile = Path.Combine(pathToFile, this.device);
         pathToFile = Path.Combine(pathToFile, "story_01.png");
 
-        if (System.IO.File.Exists(pathToFile)) {
+        string pathToFolder = Path.GetDirectoryName(pathToFile);
+        if (System.IO.File.Exists(pathToFile) && System.IO.File.Exists(Path.Combine(pathToFolder, "story_02.png"))
+            && System.IO.File.Exists(Path.Combine(pathToFolder, "story_03.png"))) {
             this.resource = "PersistentData";
             return true;
         }

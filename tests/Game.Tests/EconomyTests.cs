@@ -157,6 +157,35 @@ public class EconomyTests : ProgramRun
 	}
 
 	[Fact]
+	public void ATutorialLevelsFreeBoosterCostsNoCoinsAndTheNextLevelsBoostersAreRefunded()
+	{
+		// No lives: level 5's tutorial picks its free colour bomb and presses play, which opens the lives store.
+		ReturningGuest(guest => { guest.MaxLevel = 9; guest.Lives = 0; guest.RegenStart = now; });
+		TapLevelIcon(5);
+		for (int step = 1; step <= 2; step++)
+		{
+			Host.Run(1.5f);
+			Assert.True(Session.Tap("PrelevelTutorialBoxes"));
+		}
+		Assert.True(Host.RunUntil(() => Opened("BuyExtraLivesDialog"), 2f));
+
+		// Lives bought: the coins the server then reports are not charged for the free booster.
+		GoogleIABStandIn.PayNextPurchase();
+		TapIn<BuyExtraDialog>("ExtraBox1");
+		Assert.True(Session.Tap("BuyButton"));
+		Assert.True(Host.RunUntil(() => UserController.Instance.unlimTimeLeft > 0, 5f));
+		Assert.Equal(500, UserController.Instance.Coins);
+
+		// The reused dialog on level 9: a booster picked and left is refunded.
+		Close(Dialog<LevelDialog>());
+		TapLevelIcon(9);
+		TapIn<LevelDialog>("ColorBombBooster");
+		Assert.Equal(500 - 200, UserController.Instance.Coins);
+		Close(Dialog<LevelDialog>());
+		Assert.Equal(500, UserController.Instance.Coins);
+	}
+
+	[Fact]
 	public void InLevelBoostersAreUsedFromStockAndBoughtWithCashWhenOut()
 	{
 		ReturningGuest(guest => { guest.MaxLevel = 9; guest.Boosters["scissors"] = 0; guest.Boosters["boomerang"] = 2; });

@@ -290,6 +290,19 @@ public class SocialTests : ProgramRun
 		Assert.Equal(new[] { "From Sam", "From Alex", "From Pat" }, UnityEngine.Object.FindObjectsOfType<GiftLineManager>().Select(line => line.title.text));
 	}
 
+	// A search started while the friends' rows are still being built lists each friend once.
+	[Fact]
+	public void ASearchStartedWhileTheFriendsListIsBuiltListsEachFriendOnce()
+	{
+		FacebookPlayer(Me, 3, 1500);
+		SignInToMap();
+		Tap("GiftsButton");
+		Tap("SendGiftButton3");
+		Assert.True(Session.Tap("SearchButton"));
+		Host.Run(1f);
+		Assert.Equal(2, Host.Objects.Count(go => go.name == "FriendCheckBox" && go.activeInHierarchy));
+	}
+
 	// A gift that the refresh brings after the received list was first shown is listed when it is shown again.
 	[Fact]
 	public void TheReceivedListShownAgainHoldsAGiftThatCameSince()
