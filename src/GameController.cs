@@ -95,7 +95,7 @@ public class GameController : MonoBehaviour
                 // Create game object with component GameController
                 var gameObject = new GameObject();
                 instance = gameObject.AddComponent<GameController>();
-               	gameObject.name = "GameController";;
+               	gameObject.name = "GameController";
 				gameObject.transform.parent = Common.GetControllerHolder();
 				isAlive = true;
             }
@@ -157,7 +157,7 @@ public class GameController : MonoBehaviour
 	}
 	
 	public IEnumerator Initialize() {
-		Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		
 		Screen.autorotateToPortrait = false;
 		Screen.autorotateToPortraitUpsideDown = false;
@@ -842,19 +842,19 @@ public class GameController : MonoBehaviour
 		}
 		isAlive = false;
 		
-		Screen.sleepTimeout = (int)SleepTimeout.SystemSetting;
+		Screen.sleepTimeout = SleepTimeout.SystemSetting;
 		
 	}
 	private void OnApplicationPause(bool pauseStatus) {
 		Debug.Log ("[OnApplicationPause] pauseStatus = " + pauseStatus);
 		if (pauseStatus)
 		{
-			Screen.sleepTimeout = (int)SleepTimeout.SystemSetting;
+			Screen.sleepTimeout = SleepTimeout.SystemSetting;
 			SetNotifications();
 		}
 		else
 		{
-			Screen.sleepTimeout = (int)SleepTimeout.NeverSleep;
+			Screen.sleepTimeout = SleepTimeout.NeverSleep;
 			if(startSec > 100 && string.IsNullOrEmpty(ServerController.Instance.serverAMFURL) == false && Instance.sceneName == "map") {
 				ServerController.Instance.RefreshLives();
 			}

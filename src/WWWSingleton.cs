@@ -20,7 +20,7 @@ public class WWWSingleton : MonoBehaviour
 	        if( instance == null )
 			{// if the Singleton does not yet have an instance
 				GameObject go = new GameObject();
-				instance = (WWWSingleton)go.AddComponent<WWWSingleton>();
+				instance = go.AddComponent<WWWSingleton>();
 				go.name = "WWWCoroutineSingleton";
 				go.transform.parent = Common.GetControllerHolder();
 			}
