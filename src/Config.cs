@@ -113,8 +113,8 @@ public static class Config
 		// This must hold exactly three comma-separated integers, e.g. "10,20,30" gives starCoins
 		// {10,20,30}. Any other count only logs an error and leaves starCoins as it was, which is
 		// null if no earlier Init set it.
-		string tmp = data.AssociativeArray["game_starCoins"].ToString();
-		string [] parts = tmp.Split(',');
+		string starCoinsText = data.AssociativeArray["game_starCoins"].ToString();
+		string [] parts = starCoinsText.Split(',');
 		if (parts.Length==3)
 		{
 			// The new array is assigned before parsing, so a non-numeric part throws
@@ -126,7 +126,7 @@ public static class Config
 		}
 		else
 		{
-			Debug.LogError("[Config] [Init] Error. game_starCoins has wrong format. ["+tmp+"]");		
+			Debug.LogError("[Config] [Init] Error. game_starCoins has wrong format. ["+starCoinsText+"]");		
 		}
 		
 	}

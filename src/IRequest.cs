@@ -5,5 +5,5 @@ public interface IRequest
 {
     string prepareURL();
     byte[] parsePostData();
-    void parseResponse(byte[] data, string errror);
+    void parseResponse(byte[] data, string error);
 }

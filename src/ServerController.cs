@@ -687,16 +687,16 @@ public class ServerController : MonoBehaviour
 
     private IEnumerator InitGameDelay(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        Amf3Object userData = (Amf3Object)Amf.Resolver.Resolve(temp, new string[] { "userData" });
+        object result = ((AMFResponse)data).body.Content;
+        Amf3Object userData = (Amf3Object)Amf.Resolver.Resolve(result, new string[] { "userData" });
 
-        Amf3Array config = (Amf3Array)Amf.Resolver.Resolve(temp, new string[] { "config" });
-        Amf3Array lives = (Amf3Array)Amf.Resolver.Resolve(temp, new string[] { "lives" });
-        Amf3Array areas = (Amf3Array)Amf.Resolver.Resolve(temp, new string[] { "areas" });
-        Amf3Array levels = (Amf3Array)Amf.Resolver.Resolve(temp, new string[] { "levels" });
-        Amf3Array boosters = (Amf3Array)Amf.Resolver.Resolve(temp, new string[] { "boosters" });
-        Amf3Array locale = (Amf3Array)Amf.Resolver.Resolve(temp, new string[] { "locale" });
-        GameController.Instance.friendsRawData = (Amf3Array)Amf.Resolver.Resolve(temp, new string[] { "friends" });
+        Amf3Array config = (Amf3Array)Amf.Resolver.Resolve(result, new string[] { "config" });
+        Amf3Array lives = (Amf3Array)Amf.Resolver.Resolve(result, new string[] { "lives" });
+        Amf3Array areas = (Amf3Array)Amf.Resolver.Resolve(result, new string[] { "areas" });
+        Amf3Array levels = (Amf3Array)Amf.Resolver.Resolve(result, new string[] { "levels" });
+        Amf3Array boosters = (Amf3Array)Amf.Resolver.Resolve(result, new string[] { "boosters" });
+        Amf3Array locale = (Amf3Array)Amf.Resolver.Resolve(result, new string[] { "locale" });
+        GameController.Instance.friendsRawData = (Amf3Array)Amf.Resolver.Resolve(result, new string[] { "friends" });
 
         Config.Init(config);
         yield return new WaitForSeconds(0.05f);
@@ -834,27 +834,27 @@ public class ServerController : MonoBehaviour
 
     private void onRemoteSaveLevelResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        UserController.Instance.Coins = (int)Amf.Resolver.Resolve(temp, new string[] { "coins" });
-        UserController.Instance.Cash = (int)Amf.Resolver.Resolve(temp, new string[] { "cash" });
+        object result = ((AMFResponse)data).body.Content;
+        UserController.Instance.Coins = (int)Amf.Resolver.Resolve(result, new string[] { "coins" });
+        UserController.Instance.Cash = (int)Amf.Resolver.Resolve(result, new string[] { "cash" });
     }
 
     private void onRemoteGetLivesResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        int lives = (int)Amf.Resolver.Resolve(temp, new string[] { "lives" });
-        int lifeSlots = (int)Amf.Resolver.Resolve(temp, new string[] { "lifeSlots" });
-        int lifeTimeDelta = (int)Amf.Resolver.Resolve(temp, new string[] { "lifeTimeDelta" });
-        int lifeTimeLeft = (int)Amf.Resolver.Resolve(temp, new string[] { "lifeTimeLeft" });
-        int freeLives = (int)Amf.Resolver.Resolve(temp, new string[] { "freeLives" });
-        Amf3Array livesAcf3Array = new Amf3Array();
-        livesAcf3Array.Add("lives", lives);
-        livesAcf3Array.Add("lifeSlots", lifeSlots);
-        livesAcf3Array.Add("lifeTimeDelta", lifeTimeDelta);
-        livesAcf3Array.Add("lifeTimeLeft", lifeTimeLeft);
-        livesAcf3Array.Add("freeLives", freeLives);
+        object result = ((AMFResponse)data).body.Content;
+        int lives = (int)Amf.Resolver.Resolve(result, new string[] { "lives" });
+        int lifeSlots = (int)Amf.Resolver.Resolve(result, new string[] { "lifeSlots" });
+        int lifeTimeDelta = (int)Amf.Resolver.Resolve(result, new string[] { "lifeTimeDelta" });
+        int lifeTimeLeft = (int)Amf.Resolver.Resolve(result, new string[] { "lifeTimeLeft" });
+        int freeLives = (int)Amf.Resolver.Resolve(result, new string[] { "freeLives" });
+        Amf3Array livesData = new Amf3Array();
+        livesData.Add("lives", lives);
+        livesData.Add("lifeSlots", lifeSlots);
+        livesData.Add("lifeTimeDelta", lifeTimeDelta);
+        livesData.Add("lifeTimeLeft", lifeTimeLeft);
+        livesData.Add("freeLives", freeLives);
 
-        UserController.Instance.InitLives(livesAcf3Array);
+        UserController.Instance.InitLives(livesData);
         if (OnLivesRefresh != null)
         {
             try
@@ -885,32 +885,32 @@ public class ServerController : MonoBehaviour
 
     private void onRemoteChangeLivesResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        Amf3Array lives = (Amf3Array)Amf.Resolver.Resolve(temp, new string[] { "lives" });
+        object result = ((AMFResponse)data).body.Content;
+        Amf3Array lives = (Amf3Array)Amf.Resolver.Resolve(result, new string[] { "lives" });
         UserController.Instance.InitLives(lives);
 
     }
 
     private void onRemoteGetGiftResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
+        object result = ((AMFResponse)data).body.Content;
         GiftsController.Instance.getGiftResponce = true;
     }
 
     private void onRemoteRefreshItemsResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        while (temp is Amf.Amf3Wrapper)
+        object result = ((AMFResponse)data).body.Content;
+        while (result is Amf.Amf3Wrapper)
         {
-            temp = ((Amf.Amf3Wrapper)temp).Content;
+            result = ((Amf.Amf3Wrapper)result).Content;
         }
-        Amf3Array boosters = (Amf3Array)temp;
+        Amf3Array boosters = (Amf3Array)result;
         GameController.Instance.BoostersInit(boosters);
     }
 
     private void onRemoteUseBoosterResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
+        object result = ((AMFResponse)data).body.Content;
         if (OnBusterBought != null)
         {
             try
@@ -926,57 +926,57 @@ public class ServerController : MonoBehaviour
 
     private void onRemoteUnlockZoneResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        while (temp is Amf.Amf3Wrapper)
+        object result = ((AMFResponse)data).body.Content;
+        while (result is Amf.Amf3Wrapper)
         {
-            temp = ((Amf.Amf3Wrapper)temp).Content;
+            result = ((Amf.Amf3Wrapper)result).Content;
         }
-        Amf3Array areas = (Amf3Array)temp;
+        Amf3Array areas = (Amf3Array)result;
         UserController.Instance.UpdateAreas(areas);
     }
 
 
     private void onRemoteAddCoinsResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        while (temp is Amf.Amf3Wrapper)
+        object result = ((AMFResponse)data).body.Content;
+        while (result is Amf.Amf3Wrapper)
         {
-            temp = ((Amf.Amf3Wrapper)temp).Content;
+            result = ((Amf.Amf3Wrapper)result).Content;
         }
-        Amf3Array content = (Amf3Array)temp;
+        Amf3Array content = (Amf3Array)result;
         UserController.Instance.Coins = (int)content.AssociativeArray["coins"];
     }
 
     private void onRemoteAddCashResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        while (temp is Amf.Amf3Wrapper)
+        object result = ((AMFResponse)data).body.Content;
+        while (result is Amf.Amf3Wrapper)
         {
-            temp = ((Amf.Amf3Wrapper)temp).Content;
+            result = ((Amf.Amf3Wrapper)result).Content;
         }
-        Amf3Array content = (Amf3Array)temp;
+        Amf3Array content = (Amf3Array)result;
         UserController.Instance.Cash = (int)content.AssociativeArray["cash"];
     }
 
     private void onRemoteBuyExtraCoinsResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        while (temp is Amf.Amf3Wrapper)
+        object result = ((AMFResponse)data).body.Content;
+        while (result is Amf.Amf3Wrapper)
         {
-            temp = ((Amf.Amf3Wrapper)temp).Content;
+            result = ((Amf.Amf3Wrapper)result).Content;
         }
-        Amf3Array content = (Amf3Array)temp;
+        Amf3Array content = (Amf3Array)result;
         UserController.Instance.Coins = (int)content.AssociativeArray["coins"];
     }
 
     private void onRemoteBuyExtraCashResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        while (temp is Amf.Amf3Wrapper)
+        object result = ((AMFResponse)data).body.Content;
+        while (result is Amf.Amf3Wrapper)
         {
-            temp = ((Amf.Amf3Wrapper)temp).Content;
+            result = ((Amf.Amf3Wrapper)result).Content;
         }
-        Amf3Array content = (Amf3Array)temp;
+        Amf3Array content = (Amf3Array)result;
         UserController.Instance.Cash = (int)content.AssociativeArray["cash"];
     }
 
@@ -997,28 +997,28 @@ public class ServerController : MonoBehaviour
 
     private void onRemoteBuyValueResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        Amf3Object userData = (Amf3Object)Amf.Resolver.Resolve(temp, new string[] { "userData" });
+        object result = ((AMFResponse)data).body.Content;
+        Amf3Object userData = (Amf3Object)Amf.Resolver.Resolve(result, new string[] { "userData" });
         UserController.Instance.FillData(userData);
     }
 
     private void onRemoteGetFriendsResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        while (temp is Amf.Amf3Wrapper)
+        object result = ((AMFResponse)data).body.Content;
+        while (result is Amf.Amf3Wrapper)
         {
-            temp = ((Amf.Amf3Wrapper)temp).Content;
+            result = ((Amf.Amf3Wrapper)result).Content;
         }
-        Amf3Array friends = (Amf3Array)temp;
+        Amf3Array friends = (Amf3Array)result;
         GameController.Instance.friendsRawData = friends;
         FacebookController.Instance.GetFBFriends();
     }
 
     private void onUpdateProfileResponse(object data)
     {
-        object temp = ((AMFResponse)data).body.Content;
-        Amf3Object userData = (Amf3Object)Amf.Resolver.Resolve(temp, new string[] { "userData" });
-        Amf3Array lives = (Amf3Array)Amf.Resolver.Resolve(temp, new string[] { "lives" });
+        object result = ((AMFResponse)data).body.Content;
+        Amf3Object userData = (Amf3Object)Amf.Resolver.Resolve(result, new string[] { "userData" });
+        Amf3Array lives = (Amf3Array)Amf.Resolver.Resolve(result, new string[] { "lives" });
 
         UserController.Instance.UpdateExtra(userData);
         UserController.Instance.InitLives(lives);
