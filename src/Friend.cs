@@ -117,23 +117,22 @@ public class Friend : MyNullable
             return null;
         }
 
-        // Create 2 lists: excludeDict and friendsDict
-        List<string> excludeDict = excludeList;
-        List<string> friendsDict = new List<string>();
+        // Create a list of friend ids
+        List<string> friendIds = new List<string>();
         
         // Searching in 'GameController.Instance.friends'
         foreach (KeyValuePair<string, Friend> pair in GameController.Instance.friends)
         {
             // Exclude all keys what are in the passed excludeList
-            if (!excludeDict.Contains(pair.Key) && !pair.Value.installed)
+            if (!excludeList.Contains(pair.Key) && !pair.Value.installed)
             {
                 // Add key to list of friend ids
-                friendsDict.Add(pair.Key);
+                friendIds.Add(pair.Key);
             }
         }
 
         // If friend id count > 0
-        if (friendsDict.Count > 0)
+        if (friendIds.Count > 0)
         {
             int i = -1;
             int cnt = 100;
@@ -142,13 +141,13 @@ public class Friend : MyNullable
                 cnt--;
 
                 // Find random id in the list of ids
-                i = UnityEngine.Random.Range(0, friendsDict.Count);
-                if(i > friendsDict.Count-1){
+                i = UnityEngine.Random.Range(0, friendIds.Count);
+                if(i > friendIds.Count-1){
                     continue;
                 }
 
                 // Get id by index
-                string id = friendsDict[i];
+                string id = friendIds[i];
     
                 // Skip if the 'GameController.Instance.friends' do not contain this id
                 if (!GameController.Instance.friends.ContainsKey(id))
