@@ -104,7 +104,7 @@ namespace Amf
 	using System;
 	using System.IO;
 
-	static class Rocks
+	static class StreamExtensions
 	{
 		internal static byte[] Read(this Stream stream, int len)
 		{
