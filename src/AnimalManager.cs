@@ -17,7 +17,7 @@ public class AnimalManager : MonoBehaviour
     Vector3 originalSize;
     private float lastTimeAnimated;
     private float animateMinDelta;
-	private bool allowIddleAnim = true;
+	private bool allowIdleAnim = true;
 
     void Start()
     {
@@ -95,7 +95,7 @@ public class AnimalManager : MonoBehaviour
         Vector3 tempPos                 = gameObject.transform.localPosition;
         tempPos.z						= -1f;
         gameObject.transform.localPosition	= tempPos;
-		allowIddleAnim = false;
+		allowIdleAnim = false;
 		cube.cubeManager.sprite.depth	= 1000;
 		StartCoroutine(PauseAndMoveGirl(withParachute));
 	}
@@ -157,7 +157,7 @@ public class AnimalManager : MonoBehaviour
         cube.cubeManager.sAnimation.loop = true;
         cube.cubeManager.sAnimation.Reset();
         cube.cubeManager.sAnimation.enabled = true;
-        allowIddleAnim = true;
+        allowIdleAnim = true;
         CubesController.Instance.animalsInRun--;
         // The level finishes only when no animal is left on the field and none is still running.
         if (CubesController.Instance.animalsOnField == 0 && CubesController.Instance.animalsInRun == 0)
@@ -189,7 +189,7 @@ public class AnimalManager : MonoBehaviour
 
 	public void Stun()
 	{
-		allowIddleAnim = false;
+		allowIdleAnim = false;
 		isStunned = true;
 		cube.cubeManager.sAnimation.namePrefix = cube.animalName.ToString() + "_" + AnimalSituation.zzz.ToString();
 		cube.cubeManager.sAnimation.loop		= true;
@@ -345,14 +345,14 @@ public class AnimalManager : MonoBehaviour
 		lastTimeAnimated						= Time.time;
 		cube.cubeManager.sAnimation.namePrefix	= cube.animalName.ToString() + "_" + AnimalSituation.idle.ToString();
 		cube.cubeManager.sAnimation.Reset();
-		allowIddleAnim = true;
+		allowIdleAnim = true;
         isStunned = false;
 		CubesController.Instance.CheckAnimalsOnGround();
 	}
 
 	private System.Collections.IEnumerator ParachuteAnimal()
 	{
-		allowIddleAnim = false;
+		allowIdleAnim = false;
 		cube.cubeManager.sprite.depth	= 1000;
 		cube.cubeManager.sAnimation.namePrefix	= cube.animalName.ToString() + "_" + AnimalSituation.parachute.ToString();
 		cube.cubeManager.sAnimation.loop 		= false;

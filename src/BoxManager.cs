@@ -178,16 +178,16 @@ public class BoxManager : MonoBehaviour {
 		star.transform.parent = CubesController.Instance.ccm.transform;
 		star.transform.localPosition = transform.localPosition;
 		star.transform.parent = DialogsController.Instance.dialogs.transform;
-		Vector3 scale = star.transform.localPosition;
-		scale.z = -90f;
-		star.transform.localPosition = scale;
+		Vector3 position = star.transform.localPosition;
+		position.z = -90f;
+		star.transform.localPosition = position;
 		GameObject score = Instantiate(cube.cubeManager.bonusScore) as GameObject;
 		score.transform.parent = CubesController.Instance.ccm.transform;
 		score.transform.localPosition = transform.localPosition;
 		score.transform.parent = DialogsController.Instance.dialogs.transform;
-		scale = score.transform.localPosition;
-		scale.z = -90f;
-		score.transform.localPosition = scale;
+		position = score.transform.localPosition;
+		position.z = -90f;
+		score.transform.localPosition = position;
 	}
 	
 	private void DoTouchEffect() {

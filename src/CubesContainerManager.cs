@@ -135,14 +135,14 @@ public class CubesContainerManager : MonoBehaviour {
     }
 
     private void CreatePointer(int column) {
-        GameObject GO = GameObject.Instantiate(animalPointer) as GameObject;
+        GameObject pointer = GameObject.Instantiate(animalPointer) as GameObject;
 
-        GO.transform.parent = animalPointer.transform.parent.transform;
-        GO.transform.localPosition = GetPositionForPointer(column);
-        GO.gameObject.GetComponent<UISprite>().MakePixelPerfect();
+        pointer.transform.parent = animalPointer.transform.parent.transform;
+        pointer.transform.localPosition = GetPositionForPointer(column);
+        pointer.gameObject.GetComponent<UISprite>().MakePixelPerfect();
 
         // Stored before activation, so the ContainsKey checks find it from now on.
-        animalPoints[column] = GO;
+        animalPoints[column] = pointer;
 
         NGUITools.SetActive(animalPoints[column], true);
     }

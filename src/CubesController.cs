@@ -644,11 +644,11 @@ public class CubesController : MonoBehaviour
             return;
         }
 
-        int cuIndex = cubesOnField[indexOnField];
+        int cubeIndex = cubesOnField[indexOnField];
 
         // Only a cube that is both non-colour and special is refused; others fall through to the
         // group search.
-        if (originalCubes[cuIndex].type != CubeType.color && originalCubes[cuIndex].special != CubeSpecial.none)
+        if (originalCubes[cubeIndex].type != CubeType.color && originalCubes[cubeIndex].special != CubeSpecial.none)
         {
             // animals and specials can't match!
             return;
@@ -976,7 +976,7 @@ public class CubesController : MonoBehaviour
     /// <summary>
     /// removes one full column and drops all other cubes
     /// </summary>
-    public void RepositionFreeCubesColumn(int columnToSkeep)
+    public void RepositionFreeCubesColumn(int columnToKeep)
     {
         inDrop = 0;
 
@@ -1006,7 +1006,7 @@ public class CubesController : MonoBehaviour
 
         for (int i = destroyFrom; i < destroyFrom + 12; i++)
         {
-            if (i - destroyFrom == columnToSkeep)
+            if (i - destroyFrom == columnToKeep)
             {
                 // last row column is empty? 
                 if (GetCubeByField(i).type == CubeType.empty)
@@ -1686,12 +1686,12 @@ public class CubesController : MonoBehaviour
         // if belowed id's exists
         int[] firstZones = new int[0];
 
-        int myrow;
-        for (myrow = (fullRows - 1) * 12 + column; myrow >= (fullRows - 1) * 12; myrow--)
+        int fieldIndex;
+        for (fieldIndex = (fullRows - 1) * 12 + column; fieldIndex >= (fullRows - 1) * 12; fieldIndex--)
         {
-            if (GetCubeByField(myrow).type != CubeType.empty)
+            if (GetCubeByField(fieldIndex).type != CubeType.empty)
             {
-                firstZones = GetZoneIds(myrow);
+                firstZones = GetZoneIds(fieldIndex);
                 break;
             }
         }
@@ -1703,11 +1703,11 @@ public class CubesController : MonoBehaviour
         // get upper row
         int[] nextZones = new int[0];
 
-        for (myrow = (fullRows - 1) * 12 + column; myrow < fullRows * 12; myrow++)
+        for (fieldIndex = (fullRows - 1) * 12 + column; fieldIndex < fullRows * 12; fieldIndex++)
         {
-            if (GetCubeByField(myrow).type != CubeType.empty)
+            if (GetCubeByField(fieldIndex).type != CubeType.empty)
             {
-                nextZones = GetZoneIds(myrow);
+                nextZones = GetZoneIds(fieldIndex);
                 break;
             }
         }
@@ -2482,7 +2482,7 @@ public class CubesController : MonoBehaviour
 
     public void DoColorBomb(int bombIndexOnField)
     {
-        Cube bommCube = GetCubeByField(bombIndexOnField);
+        Cube bombCube = GetCubeByField(bombIndexOnField);
         int fullRows = (int)Mathf.Floor(cubesOnField.Count / 12);
         int startIndex = fullRows * 12 - 1;
         // Covers the bottom bomb_effect_rows rows only.
@@ -2498,7 +2498,7 @@ public class CubesController : MonoBehaviour
         for (int i = startIndex; i >= minIndex; i--)
         {
             // Ice cubes are spared and only matching colours are cleared.
-            if (GetCubeByField(i).type == CubeType.color && GetCubeByField(i).special != CubeSpecial.ice && GetCubeByField(i).boxManager != null && GetCubeByField(i).color == bommCube.color)
+            if (GetCubeByField(i).type == CubeType.color && GetCubeByField(i).special != CubeSpecial.ice && GetCubeByField(i).boxManager != null && GetCubeByField(i).color == bombCube.color)
             {
                 if (GetCubeByField(i).special == CubeSpecial.none)
                 {
@@ -2513,7 +2513,7 @@ public class CubesController : MonoBehaviour
         }
 
         // The bomb is removed after the matching cubes are counted.
-        bommCube.bombManager.KillBomb(true);
+        bombCube.bombManager.KillBomb(true);
         AddScores(scored, scoredBonuses, true);
         StartCoroutine(RepositionFreeCubes(true, false, 0.3f));
     }
@@ -2762,17 +2762,17 @@ public class CubesController : MonoBehaviour
         // 1. Color bomb
         if (GameController.Instance.colorBombBoost)
         {
-            int rowsBeforeBoomb = 100;
+            int rowsBeforeBomb = 100;
             do
             {
                 int indexOnField = GetRandomFieldForNet(true);
-                rowsBeforeBoomb = Mathf.RoundToInt((cubesOnField.Count - indexOnField) / 12);
+                rowsBeforeBomb = Mathf.RoundToInt((cubesOnField.Count - indexOnField) / 12);
 
-                if (indexOnField > -1 && rowsBeforeBoomb <= 7)
+                if (indexOnField > -1 && rowsBeforeBomb <= 7)
                 {
                     originalCubes[indexOnField].type = CubeType.bomb;
                     originalCubes[indexOnField].special = CubeSpecial.colorbomb;
-                    colorBombCounter -= rowsBeforeBoomb;
+                    colorBombCounter -= rowsBeforeBomb;
                 }
                 else
                 {
@@ -2780,23 +2780,23 @@ public class CubesController : MonoBehaviour
                     if (indexOnField < 0) break;
                 }
             }
-            while (rowsBeforeBoomb > 7);
+            while (rowsBeforeBomb > 7);
         }
 
         // 2. Radius bomb
         if (GameController.Instance.radiusBombBoost)
         {
-            int rowsBeforeBoomb = 100;
+            int rowsBeforeBomb = 100;
             do
             {
                 int indexOnField = GetRandomFieldForNet(true);
-                rowsBeforeBoomb = Mathf.RoundToInt((cubesOnField.Count - indexOnField) / 12);
+                rowsBeforeBomb = Mathf.RoundToInt((cubesOnField.Count - indexOnField) / 12);
 
-                if (indexOnField > -1 && rowsBeforeBoomb <= 7)
+                if (indexOnField > -1 && rowsBeforeBomb <= 7)
                 {
                     originalCubes[indexOnField].type = CubeType.bomb;
                     originalCubes[indexOnField].special = CubeSpecial.radiusbomb;
-                    radiusBombCounter -= rowsBeforeBoomb;
+                    radiusBombCounter -= rowsBeforeBomb;
                 }
                 else
                 {
@@ -2804,23 +2804,23 @@ public class CubesController : MonoBehaviour
                     if (indexOnField < 0) break;
                 }
             }
-            while (rowsBeforeBoomb > 7);
+            while (rowsBeforeBomb > 7);
         }
 
         // 3. Star bomb
         if (GameController.Instance.starBombBoost)
         {
-            int rowsBeforeBoomb = 100;
+            int rowsBeforeBomb = 100;
             do
             {
                 int indexOnField = GetRandomFieldForNet(true);
-                rowsBeforeBoomb = Mathf.RoundToInt((cubesOnField.Count - indexOnField) / 12);
+                rowsBeforeBomb = Mathf.RoundToInt((cubesOnField.Count - indexOnField) / 12);
 
-                if (indexOnField > -1 && rowsBeforeBoomb <= 7)
+                if (indexOnField > -1 && rowsBeforeBomb <= 7)
                 {
                     originalCubes[indexOnField].type = CubeType.bomb;
                     originalCubes[indexOnField].special = CubeSpecial.starbomb;
-                    starBombCounter -= rowsBeforeBoomb;
+                    starBombCounter -= rowsBeforeBomb;
                 }
                 else
                 {
@@ -2828,7 +2828,7 @@ public class CubesController : MonoBehaviour
                     if (indexOnField < 0) break;
                 }
             }
-            while (rowsBeforeBoomb > 7);
+            while (rowsBeforeBomb > 7);
         }
     }
 

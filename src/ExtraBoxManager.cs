@@ -134,11 +134,11 @@ public class ExtraBoxManager : MonoBehaviour
 		}
 		
 		extraIcon.spriteName = "extra_" + _extra.name + "_" + _extra.id.ToString();
-		int temp = _extra.id;
+		int spriteId = _extra.id;
 		// Ids 15 and 16 reuse the sprites for ids 5 and 10.
-		if (temp == 15) {temp = 5;}
-		if (temp == 16) {temp = 10;}
-		extraIcon.spriteName = "extra_" + _extra.name + "_" + temp.ToString();
+		if (spriteId == 15) {spriteId = 5;}
+		if (spriteId == 16) {spriteId = 10;}
+		extraIcon.spriteName = "extra_" + _extra.name + "_" + spriteId.ToString();
 		extraIcon.MakePixelPerfect();
 	}
 }

@@ -185,14 +185,14 @@ public class GameLevelController : MonoBehaviour
         GameController.Instance.maxLevelAdded = false;
 
         // adding tries number
-        int t = 0;
+        int tries = 0;
         // This counts every start, restored starts included.
         if (PlayerPrefs.HasKey("levels_tries"))
         {
-            t = PlayerPrefs.GetInt("levels_tries");
+            tries = PlayerPrefs.GetInt("levels_tries");
         }
-        t++;
-        PlayerPrefs.SetInt("levels_tries", t);
+        tries++;
+        PlayerPrefs.SetInt("levels_tries", tries);
     }
     
     /// <summary>

@@ -1113,16 +1113,16 @@ public class HunterManager : MonoBehaviour {
 		
 		List<int> nears = new List<int>();
 		
-		// Despite the names, column is field / fieldWidthCubes, the row index, and rowCube is the
+		// Row is field / fieldWidthCubes, the row index, and column is the
 		// position within that row.
-		int column = (int)Mathf.Floor(field/CubesController.Instance.fieldWidthCubes);
-		int rowCube = field - column*CubesController.Instance.fieldWidthCubes;
+		int row = (int)Mathf.Floor(field/CubesController.Instance.fieldWidthCubes);
+		int column = field - row*CubesController.Instance.fieldWidthCubes;
 		
 		int colRadius = radius;
-		if(rowCube - colRadius < 0) colRadius = rowCube;
+		if(column - colRadius < 0) colRadius = column;
 		
 		int rowRadius = radius;
-		if(rowCube + rowRadius > CubesController.Instance.fieldWidthCubes - 1) rowRadius = CubesController.Instance.fieldWidthCubes - 1 - rowCube;
+		if(column + rowRadius > CubesController.Instance.fieldWidthCubes - 1) rowRadius = CubesController.Instance.fieldWidthCubes - 1 - column;
 		
 		int start = field - radius*CubesController.Instance.fieldWidthCubes - colRadius;
 		if(start < min) start = min;

@@ -9,11 +9,11 @@ public class StarSpriteManager : MonoBehaviour {
     void Start()
     {
         float to = GameController.Instance.screenHeight/2 - 20*GameController.Instance.dialogsMulty;
-        float distansce = Mathf.Abs(this.transform.localPosition.y - to);
+        float distance = Mathf.Abs(this.transform.localPosition.y - to);
         float speed = 0.001f;
         // Duration grows with distance at 1 ms per unit, e.g. 400 units take 0.4 s, giving
         // constant speed.
-        float time = distansce*speed;
+        float time = distance*speed;
 
         this.GetComponent<UISprite>().MakePixelPerfect();
 
