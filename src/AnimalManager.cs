@@ -66,7 +66,7 @@ public class AnimalManager : MonoBehaviour
 		// cubesVSpace is a percentage of cubeSize, e.g. 20 with cubeSize 100 gives a 20 pixel
 		// drop.
 		float pixelSize					= CubesController.Instance.ccm.cubesVSpace * cubeSize / 100;
-		tempPos.y                      += pixelSize / 1f;
+		tempPos.y                      += pixelSize;
 		args.Add("position", tempPos);
 		args.Add("islocal", true);
 		args.Add("time", 0.3f);

@@ -161,7 +161,7 @@ public class BombManager : MonoBehaviour
 		GameObject[] frags			= new GameObject[4];
 		for (int i = 0; i < 4; i++)
 		{
-			GameObject newFrag		= (GameObject)Instantiate(fragSprite);
+			GameObject newFrag		= Instantiate(fragSprite);
 			newFrag.transform.parent		= CubesController.Instance.ccm.transform;
 			newFrag.transform.localPosition	= localPosition + new Vector3(0f, 0f, -2f);
 			newFrag.transform.localEulerAngles	= new Vector3(0f, 0f, 90 * i);

@@ -172,7 +172,7 @@ public class BoxManager : MonoBehaviour {
 	
 	private void ShowBonusStar() {
 		SoundEffectsController.Instance.PlayEffect(soundEffectsTypes.game_bonus);
-		GameObject star = Instantiate(cube.cubeManager.bonusStar) as GameObject;
+		GameObject star = Instantiate(cube.cubeManager.bonusStar);
 		// Parenting the star to ccm first lets the cube's local position carry over. Reparenting
 		// it under the dialogs layer then keeps its world position, and z = -90 pushes it forward.
 		star.transform.parent = CubesController.Instance.ccm.transform;
@@ -181,7 +181,7 @@ public class BoxManager : MonoBehaviour {
 		Vector3 position = star.transform.localPosition;
 		position.z = -90f;
 		star.transform.localPosition = position;
-		GameObject score = Instantiate(cube.cubeManager.bonusScore) as GameObject;
+		GameObject score = Instantiate(cube.cubeManager.bonusScore);
 		score.transform.parent = CubesController.Instance.ccm.transform;
 		score.transform.localPosition = transform.localPosition;
 		score.transform.parent = DialogsController.Instance.dialogs.transform;

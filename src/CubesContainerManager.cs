@@ -135,7 +135,7 @@ public class CubesContainerManager : MonoBehaviour {
     }
 
     private void CreatePointer(int column) {
-        GameObject pointer = GameObject.Instantiate(animalPointer) as GameObject;
+        GameObject pointer = GameObject.Instantiate(animalPointer);
 
         pointer.transform.parent = animalPointer.transform.parent.transform;
         pointer.transform.localPosition = GetPositionForPointer(column);

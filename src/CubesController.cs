@@ -565,7 +565,7 @@ public class CubesController : MonoBehaviour
         int fullRows = (int)Mathf.Floor(cubesOnField.Count / 12);
         int offset = cubesOnField.Count - fullRows * 12;
         if (offset > 1 && offset < 10) {
-            offset = (int)(offset / 2);   
+            offset = offset / 2;   
         }
         if (UnityEngine.Random.Range(0, 120) < offset * 10)
             return true;

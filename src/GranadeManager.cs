@@ -27,8 +27,7 @@ public class GranadeManager : MonoBehaviour
         needSmoke = false;
         smokes = new List<GameObject>();
         count = 0;
-        float sMulty = GameController.Instance.dialogsMulty;
-        smokeBaseScale = smoke.transform.localScale * sMulty;
+        smokeBaseScale = smoke.transform.localScale * GameController.Instance.dialogsMulty;
     }
 
     /// <summary>
