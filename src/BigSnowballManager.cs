@@ -28,10 +28,10 @@ public class BigSnowballManager : MonoBehaviour
         tempPos.y += 15 * multy;
         tempPos.z = transform.localPosition.z;
         transform.localPosition = tempPos;
-        float finish = girl.localPosition.x - hunter.localPosition.x;
+        float distance = girl.localPosition.x - hunter.localPosition.x;
         // The finish line lies half the hunter-to-girl distance beyond the girl, e.g. 200 apart
         // gives 300 past the hunter.
-        float finishX = hunter.localPosition.x + finish + finish / 100 * 50; 
+        float finishX = hunter.localPosition.x + distance + distance / 100 * 50; 
 		do
         {
             tempPos = transform.localPosition;

@@ -1360,7 +1360,7 @@ public class HunterManager : MonoBehaviour {
 			// happen during those frames.
 			if(GameLevelController.Instance.pausedByDialog == false && GameLevelController.Instance.paused == false && CubesController.Instance.animalsOnField > 0)
 			{
-				int foundedField = -1;
+				int foundField = -1;
 				// Unity's int Random.Range excludes the upper bound, so rnd runs
 				// 1..multyProbability. Each weight below adds to sum in a fixed order, and the
 				// first bucket with rnd <= sum wins. Example: weights dart 2, snowball 3 give dart
@@ -1376,10 +1376,10 @@ public class HunterManager : MonoBehaviour {
 					
 					if(rnd <= sum)
 					{
-						foundedField = CubesController.Instance.GetRandomAnimalForDart(true);
+						foundField = CubesController.Instance.GetRandomAnimalForDart(true);
 						// If no target is found, the turn still ends here and the roll does not
 						// fall through to the next action.
-						if(foundedField > -1) StartCoroutine(BlowingDart(foundedField));
+						if(foundField > -1) StartCoroutine(BlowingDart(foundField));
 						
 						yield break;
 					}
@@ -1404,8 +1404,8 @@ public class HunterManager : MonoBehaviour {
 					
 					if(rnd <= sum)
 					{
-						foundedField = CubesController.Instance.GetRandomAnimalForDart(true);
-						if(foundedField > -1) StartCoroutine(Tourch(foundedField));
+						foundField = CubesController.Instance.GetRandomAnimalForDart(true);
+						if(foundField > -1) StartCoroutine(Tourch(foundField));
 						
 						yield break;
 					}
