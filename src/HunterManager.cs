@@ -1118,21 +1118,21 @@ public class HunterManager : MonoBehaviour {
 		int row = (int)Mathf.Floor(field/CubesController.Instance.fieldWidthCubes);
 		int column = field - row*CubesController.Instance.fieldWidthCubes;
 		
-		int colRadius = radius;
-		if(column - colRadius < 0) colRadius = column;
+		int leftRadius = radius;
+		if(column - leftRadius < 0) leftRadius = column;
 		
-		int rowRadius = radius;
-		if(column + rowRadius > CubesController.Instance.fieldWidthCubes - 1) rowRadius = CubesController.Instance.fieldWidthCubes - 1 - column;
+		int rightRadius = radius;
+		if(column + rightRadius > CubesController.Instance.fieldWidthCubes - 1) rightRadius = CubesController.Instance.fieldWidthCubes - 1 - column;
 		
-		int start = field - radius*CubesController.Instance.fieldWidthCubes - colRadius;
+		int start = field - radius*CubesController.Instance.fieldWidthCubes - leftRadius;
 		if(start < min) start = min;
 		
-		int end = field + radius*CubesController.Instance.fieldWidthCubes + rowRadius;
+		int end = field + radius*CubesController.Instance.fieldWidthCubes + rightRadius;
 		if(end > max) end = max;
 		
 		int index = start;
 		
-		int width = colRadius+rowRadius;
+		int width = leftRadius+rightRadius;
 		int count = 0;
 		int percolumn = 0;
 		
