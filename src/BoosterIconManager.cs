@@ -177,7 +177,7 @@ public class BoosterIconManager : MonoBehaviour
 		coin.enabled  				= true;
 	}
 	
-	bool isEnoughtMoney()
+	bool isEnoughMoney()
 	{
 		// Compares against the displayed counter, not UserController coins directly.
 		if (GameController.Instance.coinsButton.Counter >= GameController.Instance.boosters[boosterType.ToString()].coinsPrice)

@@ -96,18 +96,18 @@ public class BuyExtraDialog : DialogsParent
             if(entry.Value.id - 2 < 0 || entry.Value.id > 14)
                 continue;
 
-            int num = entry.Value.id - 2;
-            if(num >= extraBoxes.Length)
+            int boxIndex = entry.Value.id - 2;
+            if(boxIndex >= extraBoxes.Length)
             {
-                Debug.LogError("[BuyExtraDialog] [InitCash] Error. Incorrect ID value. ID = [" + num + "] || this.extraBoxes.Length = " + extraBoxes.Length);
+                Debug.LogError("[BuyExtraDialog] [InitCash] Error. Incorrect ID value. ID = [" + boxIndex + "] || this.extraBoxes.Length = " + extraBoxes.Length);
                 // Stops filling at the first out-of-range index, so later entries and the coins15
                 // box are skipped.
                 return;
             }
 
-            extraBoxes[num].type = buyType;
-            extraBoxes[num].Extra = entry.Value;
-            extraBoxes[num].dialog = this;
+            extraBoxes[boxIndex].type = buyType;
+            extraBoxes[boxIndex].Extra = entry.Value;
+            extraBoxes[boxIndex].dialog = this;
         }
 
         if(!GameController.Instance.extraCoins.ContainsKey("coins15"))
@@ -139,16 +139,16 @@ public class BuyExtraDialog : DialogsParent
             if(entry.Value.id - 7 < 0 ||entry.Value.id > 14)
                 continue;
 
-            int num = entry.Value.id - 7;
-            if(num >= extraBoxes.Length)
+            int boxIndex = entry.Value.id - 7;
+            if(boxIndex >= extraBoxes.Length)
             {
-                Debug.LogError("[BuyExtraDialog] [InitCash] Error. Incorrect ID value. ID = [" + num + "] || this.extraBoxes.Length = " + extraBoxes.Length);
+                Debug.LogError("[BuyExtraDialog] [InitCash] Error. Incorrect ID value. ID = [" + boxIndex + "] || this.extraBoxes.Length = " + extraBoxes.Length);
                 return;
             }
 
-            extraBoxes[num].type = buyType;
-            extraBoxes[num].Extra = entry.Value;
-            extraBoxes[num].dialog = this;
+            extraBoxes[boxIndex].type = buyType;
+            extraBoxes[boxIndex].Extra = entry.Value;
+            extraBoxes[boxIndex].dialog = this;
         }
 
         if(!GameController.Instance.extraCash.ContainsKey("cash16"))
@@ -224,24 +224,24 @@ public class BuyExtraDialog : DialogsParent
         if(GameController.Instance.sceneName == "level")
             GameLevelController.Instance.isBuyer = true;
 
-        // The highest checked checkbox wins; tmp_i is its index plus one, and 0 means none is
+        // The highest checked checkbox wins; checkedNumber is its index plus one, and 0 means none is
         // checked.
-        int tmp_i = 0;
+        int checkedNumber = 0;
         for(int i = 0; i < checkBoxes.Length; i++)
         {
             if(checkBoxes[i].isChecked)
-                tmp_i = i + 1;
+                checkedNumber = i + 1;
         }
 
-        if(tmp_i < 1)
+        if(checkedNumber < 1)
         {
             Debug.LogError("[BuyExtraDialog] Buy Error. Cannot find selected box.");
             return;
         }
 
-        buyId = tmp_i;
+        buyId = checkedNumber;
         // These first mappings are overwritten below for coins and cash; only the lives result, 15
-        // - tmp_i, survives.
+        // - checkedNumber, survives.
         if(buyType == "coins")
             buyId = 6 - buyId;
 
@@ -253,9 +253,9 @@ public class BuyExtraDialog : DialogsParent
 
         if(buyType == "coins")
         {
-            // Coins: checkbox 1 gives coins6, checkbox 5 gives coins2; tmp_i 0 would give 7, which
+            // Coins: checkbox 1 gives coins6, checkbox 5 gives coins2; checkedNumber 0 would give 7, which
             // becomes coins15.
-            buyId = 7 - tmp_i;
+            buyId = 7 - checkedNumber;
 
             if(buyId > 5)
                 buyId = 15;
@@ -265,7 +265,7 @@ public class BuyExtraDialog : DialogsParent
         {
             // Cash: checkbox 1 gives cash11, checkbox 5 gives cash7; anything above 10 becomes
             // cash16.
-            buyId = 12 - tmp_i;
+            buyId = 12 - checkedNumber;
             
             if(buyId > 10)
                 buyId = 16;

@@ -261,7 +261,7 @@ public class DailyBonusDialog : DialogsParent
         Destroy(go);
     }
 
-    private IEnumerator AnimateCounter(UILabel label, int value, int previus = 0)
+    private IEnumerator AnimateCounter(UILabel label, int value, int previous = 0)
     {
         float current = 0;
 
@@ -271,14 +271,14 @@ public class DailyBonusDialog : DialogsParent
             // regardless of size.
             current += value / countersTime * Time.deltaTime;
             label.text = Mathf.RoundToInt(current).ToString();
-            totalBonusCoins.text = Mathf.RoundToInt(current + previus).ToString();
+            totalBonusCoins.text = Mathf.RoundToInt(current + previous).ToString();
             yield return new WaitForEndOfFrame();
         }
         while(current < value);
 
         // Final values are set exactly, since the last frame can overshoot.
         label.text = value.ToString();
-        totalBonusCoins.text = Mathf.RoundToInt(value + previus).ToString();
+        totalBonusCoins.text = Mathf.RoundToInt(value + previous).ToString();
     }
 
     protected override void InitSpecialElements()

@@ -118,10 +118,10 @@ public class DialogsController : MonoBehaviour {
 			// The test compares magnitudes, so a child at the origin is never moved. Any scale as
 			// long as (1,1,1) is left unscaled.
 			if (tr.transform.localPosition.magnitude != defPosition.magnitude) {
-				Vector3 newPositionn = tr.transform.localPosition;
-				newPositionn.x = Mathf.Round(newPositionn.x * scaleMulty);
-				newPositionn.y = Mathf.Round(newPositionn.y * scaleMulty);
-				tr.transform.localPosition = newPositionn;
+				Vector3 newPosition = tr.transform.localPosition;
+				newPosition.x = Mathf.Round(newPosition.x * scaleMulty);
+				newPosition.y = Mathf.Round(newPosition.y * scaleMulty);
+				tr.transform.localPosition = newPosition;
 			}
 			if (tr.transform.localScale.magnitude != Vector3.one.magnitude) {
 				tr.transform.localScale *= scaleMulty;
@@ -453,15 +453,15 @@ public class DialogsController : MonoBehaviour {
 			return null;
 		}		
 		
-		GameObject loginObject = dialogsList[name] as GameObject;
+		GameObject dialogObject = dialogsList[name] as GameObject;
 		
 		// Looks up a component by type name, so each dialog prefab must be named after its script
 		// class.
-		if (loginObject.GetComponent(name) == null) {
-			Debug.LogError("[DialogsController] [GetDialog] ERROR. Component ["+name+"] not found on GameObject ["+loginObject.name+"]");
+		if (dialogObject.GetComponent(name) == null) {
+			Debug.LogError("[DialogsController] [GetDialog] ERROR. Component ["+name+"] not found on GameObject ["+dialogObject.name+"]");
 			return null;
 		}
-		return loginObject.GetComponent(name);
+		return dialogObject.GetComponent(name);
     }
 	
 	public LevelDialog GetLevelDialog() {
@@ -517,9 +517,9 @@ public class DialogsController : MonoBehaviour {
             CreateDialog("BuyExtraDialog");
         }
 		
-        GameObject levelDialog = dialogsList["BuyExtraDialog"] as GameObject;
+        GameObject dialog = dialogsList["BuyExtraDialog"] as GameObject;
 		
-    	return levelDialog.GetComponent<BuyExtraDialog>();
+    	return dialog.GetComponent<BuyExtraDialog>();
     }	
 	
 	public BuyExtraDialog GetBuyExtraLivesDialog() {
@@ -527,10 +527,10 @@ public class DialogsController : MonoBehaviour {
 	        CreateDialog("BuyExtraLivesDialog");
 	    }
 	
-	    GameObject levelDialog = dialogsList["BuyExtraLivesDialog"] as GameObject;
+	    GameObject dialog = dialogsList["BuyExtraLivesDialog"] as GameObject;
 	
 		// A different prefab that carries the same BuyExtraDialog component.
-		return levelDialog.GetComponent<BuyExtraDialog>();
+		return dialog.GetComponent<BuyExtraDialog>();
 	}
 
     public GiftsDialog GetGiftsDialog() {
@@ -538,9 +538,9 @@ public class DialogsController : MonoBehaviour {
             CreateDialog("GiftsDialog");
         }
 
-        GameObject levelDialog = dialogsList["GiftsDialog"] as GameObject;
+        GameObject dialog = dialogsList["GiftsDialog"] as GameObject;
 
-        return levelDialog.GetComponent<GiftsDialog>();
+        return dialog.GetComponent<GiftsDialog>();
     }
 	
     public SettingsDialogNew GetSettingsDialog() {
@@ -548,9 +548,9 @@ public class DialogsController : MonoBehaviour {
             CreateDialog("SettingsDialogNew");
         }
 
-        GameObject levelDialog = dialogsList["SettingsDialogNew"] as GameObject;
+        GameObject dialog = dialogsList["SettingsDialogNew"] as GameObject;
 
-        return levelDialog.GetComponent<SettingsDialogNew>();
+        return dialog.GetComponent<SettingsDialogNew>();
     }
 
 	
@@ -561,9 +561,9 @@ public class DialogsController : MonoBehaviour {
             CreateDialog("SimpleMessageDialog");
         }
 
-        GameObject dailyBonusDialog = dialogsList["SimpleMessageDialog"] as GameObject;
+        GameObject dialog = dialogsList["SimpleMessageDialog"] as GameObject;
 
-        return dailyBonusDialog.GetComponent<SimpleMessageDialog>();
+        return dialog.GetComponent<SimpleMessageDialog>();
     }
 	
 	public SelectFriendsDialog GetSelectFriendsDialog() {

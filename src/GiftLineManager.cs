@@ -423,10 +423,10 @@ public class GiftLineManager : MonoBehaviour {
 			// 3725 seconds gives minutes 62, then hours 1 with minutes 2, shown as 1:02:05. The
 			// seconds, and the minutes once hours are shown, are zero-padded.
 			int minutes = (int) (seconds / 60);
-			int ms = seconds - minutes * 60;
-			string msS = ms.ToString();
-			if (msS.Length == 1) {
-				msS = "0" + msS;
+			int remainingSeconds = seconds - minutes * 60;
+			string remainingSecondsStr = remainingSeconds.ToString();
+			if (remainingSecondsStr.Length == 1) {
+				remainingSecondsStr = "0" + remainingSecondsStr;
 			}
 
 			if (minutes > 59) {
@@ -434,7 +434,7 @@ public class GiftLineManager : MonoBehaviour {
 				minutes -= Mathf.FloorToInt ((float) (minutes / 60)) * 60;
 			}
 
-			buttonTitle.postFixValue = hours + minutes.ToString(hours.Length > 0 ? "00" : "0") + ":" + msS;
+			buttonTitle.postFixValue = hours + minutes.ToString(hours.Length > 0 ? "00" : "0") + ":" + remainingSecondsStr;
 			buttonTitle.Localize();
 			
 		}

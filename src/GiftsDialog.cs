@@ -47,7 +47,7 @@ public class GiftsDialog : DialogsParent
             InitSendGifts();
 
         if (tabMode == 2)
-            InitRecievedGifts();
+            InitReceivedGifts();
     }
 
 
@@ -182,7 +182,7 @@ public class GiftsDialog : DialogsParent
 
 
 
-    void InitRecievedGifts()
+    void InitReceivedGifts()
     {
         for (int i = 0; i < boostersTitles.Length; i++)
         {
@@ -282,7 +282,7 @@ public class GiftsDialog : DialogsParent
             
         }
 
-        // Waiting a frame lets any lines destroyed by InitRecievedGifts disappear before new ones
+        // Waiting a frame lets any lines destroyed by InitReceivedGifts disappear before new ones
         // are added under the grid.
         yield return new WaitForEndOfFrame();
         initedGifts = new List<GiftLineManager>();

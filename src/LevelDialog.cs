@@ -452,8 +452,8 @@ public class LevelDialog : DialogsParent
 
 	public void NextLevel(int num)
 	{
-		// locagionID is read but not used afterwards.
-		int locagionID = GameController.Instance.levels[num].locationId;
+		// locationID is read but not used afterwards.
+		int locationID = GameController.Instance.levels[num].locationId;
 		DialogsController.Instance.CloseImmediately(gameObject);
 
 		// The old dialog is closed at once so the fresh one can take its place.
@@ -917,7 +917,7 @@ public class LevelDialog : DialogsParent
 		// moving moveDelta per second for one second. It runs only for positive icon x and levels
 		// below 105.
 		float delta = icon.x + GameController.Instance.screenWidth / 2f - Mathf.Abs(background.x);
-		UIDraggablePanel draggPanel = GameController.Instance.mapBackground.gameObject.GetComponent<UIDraggablePanel>();
+		UIDraggablePanel draggablePanel = GameController.Instance.mapBackground.gameObject.GetComponent<UIDraggablePanel>();
 		if((delta != GameController.Instance.screenWidth / 2f) && icon.x > 0 && levelID < 105)
 		{
 			//move
@@ -925,7 +925,7 @@ public class LevelDialog : DialogsParent
 			float startTime = Time.time;
 			do
 			{	
-				draggPanel.MoveRelative(new Vector3(-moveDelta * Time.deltaTime, 0f, 0f));
+				draggablePanel.MoveRelative(new Vector3(-moveDelta * Time.deltaTime, 0f, 0f));
 				yield return new WaitForEndOfFrame();
 			}
 			while((startTime + 1f) > Time.time);

@@ -191,19 +191,19 @@ public class LevelIconManager : MonoBehaviour
 		
 		Vector3 empty = new Vector3(0, 0, 0);
 		
-		Transform[] childrens = gameObject.GetComponentsInChildren<Transform>();
-		foreach(var children in childrens)
+		Transform[] children = gameObject.GetComponentsInChildren<Transform>();
+		foreach(var child in children)
 		{
-			if(children.gameObject.name != "Levelicon")
+			if(child.gameObject.name != "Levelicon")
 			{
-				if(children.transform.localPosition.magnitude == empty.magnitude) continue;
+				if(child.transform.localPosition.magnitude == empty.magnitude) continue;
 				
-				Vector3 position = children.transform.localPosition;
+				Vector3 position = child.transform.localPosition;
 				position.x = Mathf.Round(position.x * multy);
 				position.y = Mathf.Round(position.y * multy);
-				children.transform.localPosition = position;
+				child.transform.localPosition = position;
 				
-				NGUITools.MakePixelPerfect(children);
+				NGUITools.MakePixelPerfect(child);
 			}
 		}
 	}

@@ -152,19 +152,19 @@ public class MapBackgroundInit : MonoBehaviour
 		Debug.Log("GameController.Instance.screenWidth = " + GameController.Instance.screenWidth + " || GameController.Instance.screenHeight = " + GameController.Instance.screenHeight);
 		Debug.Log("xSize = " + xSizeT + " || xNewSize = " + xNewSize + " || xMulty = " + xMulty + " || yMulty = " + yMulty);
 		
-		Transform[] childrens = gameObject.GetComponentsInChildren<Transform>();
-		foreach(Transform children in childrens)
+		Transform[] children = gameObject.GetComponentsInChildren<Transform>();
+		foreach(Transform child in children)
 		{
-			if(children.transform.gameObject.name == "Levelicon" || children.transform.gameObject.name == "ZoneLock")
+			if(child.transform.gameObject.name == "Levelicon" || child.transform.gameObject.name == "ZoneLock")
 			{
-				Vector3 position = children.transform.localPosition;
+				Vector3 position = child.transform.localPosition;
 				// Each icon is scaled by xMulty, then shifted left by the gap between the design
 				// width and the computed width, converted through pixelSize.
 				position.x = Mathf.Round(position.x * xMulty - Mathf.Abs(xSizeT - xNewSize) * xMulty / (GameController.Instance.pixelSize));
 				position.y = Mathf.Round(position.y * yMulty);
-				children.transform.localPosition = position;
+				child.transform.localPosition = position;
 				
-				NGUITools.MakePixelPerfect(children);
+				NGUITools.MakePixelPerfect(child);
 			}
 		}
 		

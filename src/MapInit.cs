@@ -38,7 +38,7 @@ public class MapInit : MonoBehaviour
 	public float mapWidthReal; // real visible width of map
 	
 	private int _background_parts_quantity = 17; // COMMENT UPDATE_MAP
-	private int _background_parts_inresourses = 3;
+	private int _background_parts_inresources = 3;
     private float _mapXDelta = -1610f;
     private float _last_pic_multy = 0.728f; //COMMENT UPDATE_MAP
 
@@ -284,8 +284,8 @@ public class MapInit : MonoBehaviour
     IEnumerator CreateMap(){
 		string suffix = retinaProAtlasController.realDeviceName;
 		
-        Texture2D[] assetPics = new Texture2D[_background_parts_inresourses];
-        for (int i = 1; i <= _background_parts_inresourses; i++){
+        Texture2D[] assetPics = new Texture2D[_background_parts_inresources];
+        for (int i = 1; i <= _background_parts_inresources; i++){
             assetPics[i - 1] = (Texture2D)Resources.Load("map_backgrounds/" + suffix + "/map0" + i.ToString(), typeof(Texture2D));
         }
         
@@ -343,14 +343,14 @@ public class MapInit : MonoBehaviour
             selectedBackgroundNum = 0;
         }
 
-        // From here tile numbers start at 1. The first _background_parts_inresourses tiles come
+        // From here tile numbers start at 1. The first _background_parts_inresources tiles come
         // from Resources and the rest from persistent data.
         selectedBackgroundNum++;
 
         // preload backgrounds by this number
         
 		Texture2D asset = null;
-        if (selectedBackgroundNum <= _background_parts_inresourses) {
+        if (selectedBackgroundNum <= _background_parts_inresources) {
             asset = assetPics[selectedBackgroundNum - 1];
         } else {
             asset = GetMapBackground(selectedBackgroundNum);
@@ -387,7 +387,7 @@ public class MapInit : MonoBehaviour
             if (currentBackgroundNum < 1 || currentBackgroundNum > _background_parts_quantity){
                 break;
             }
-            if (currentBackgroundNum <= _background_parts_inresourses) {
+            if (currentBackgroundNum <= _background_parts_inresources) {
                 asset = assetPics[currentBackgroundNum - 1];
             } else {
                 asset = GetMapBackground(currentBackgroundNum);
@@ -407,7 +407,7 @@ public class MapInit : MonoBehaviour
             if (currentBackgroundNum < 1 || currentBackgroundNum > _background_parts_quantity){
                 break;
             }
-            if (currentBackgroundNum <= _background_parts_inresourses) {
+            if (currentBackgroundNum <= _background_parts_inresources) {
                 asset = assetPics[currentBackgroundNum - 1];
             } else {
                 asset = GetMapBackground(currentBackgroundNum);
