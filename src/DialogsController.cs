@@ -453,7 +453,7 @@ public class DialogsController : MonoBehaviour {
 			return null;
 		}		
 		
-		GameObject dialogObject = dialogsList[name] as GameObject;
+		GameObject dialogObject = dialogsList[name];
 		
 		// Looks up a component by type name, so each dialog prefab must be named after its script
 		// class.
@@ -481,7 +481,7 @@ public class DialogsController : MonoBehaviour {
 			CreateDialog(dialogName);
 		}	
 		
-		GameObject levelDialog = dialogsList[dialogName] as GameObject;
+		GameObject levelDialog = dialogsList[dialogName];
 		LevelDialog dialogScript = levelDialog.GetComponent<LevelDialog>();
 		
 		if( dialogName == "LevelDialogPhone" ) {
@@ -507,7 +507,7 @@ public class DialogsController : MonoBehaviour {
 			CreateDialog("LevelOverDialog");
 		}
 		
-		GameObject levelDialog = dialogsList["LevelOverDialog"] as GameObject;
+		GameObject levelDialog = dialogsList["LevelOverDialog"];
 		
     	return levelDialog.GetComponent<LevelOverDialog>();
 	}
@@ -517,7 +517,7 @@ public class DialogsController : MonoBehaviour {
             CreateDialog("BuyExtraDialog");
         }
 		
-        GameObject dialog = dialogsList["BuyExtraDialog"] as GameObject;
+        GameObject dialog = dialogsList["BuyExtraDialog"];
 		
     	return dialog.GetComponent<BuyExtraDialog>();
     }	
@@ -527,7 +527,7 @@ public class DialogsController : MonoBehaviour {
 	        CreateDialog("BuyExtraLivesDialog");
 	    }
 	
-	    GameObject dialog = dialogsList["BuyExtraLivesDialog"] as GameObject;
+	    GameObject dialog = dialogsList["BuyExtraLivesDialog"];
 	
 		// A different prefab that carries the same BuyExtraDialog component.
 		return dialog.GetComponent<BuyExtraDialog>();
@@ -538,7 +538,7 @@ public class DialogsController : MonoBehaviour {
             CreateDialog("GiftsDialog");
         }
 
-        GameObject dialog = dialogsList["GiftsDialog"] as GameObject;
+        GameObject dialog = dialogsList["GiftsDialog"];
 
         return dialog.GetComponent<GiftsDialog>();
     }
@@ -548,7 +548,7 @@ public class DialogsController : MonoBehaviour {
             CreateDialog("SettingsDialogNew");
         }
 
-        GameObject dialog = dialogsList["SettingsDialogNew"] as GameObject;
+        GameObject dialog = dialogsList["SettingsDialogNew"];
 
         return dialog.GetComponent<SettingsDialogNew>();
     }
@@ -561,7 +561,7 @@ public class DialogsController : MonoBehaviour {
             CreateDialog("SimpleMessageDialog");
         }
 
-        GameObject dialog = dialogsList["SimpleMessageDialog"] as GameObject;
+        GameObject dialog = dialogsList["SimpleMessageDialog"];
 
         return dialog.GetComponent<SimpleMessageDialog>();
     }
@@ -571,7 +571,7 @@ public class DialogsController : MonoBehaviour {
 	        CreateDialog("SelectFriendsDialog");
 	    }
 
-	    GameObject dialog = dialogsList["SelectFriendsDialog"] as GameObject;
+	    GameObject dialog = dialogsList["SelectFriendsDialog"];
 
 	    return dialog.GetComponent<SelectFriendsDialog>();
 	}

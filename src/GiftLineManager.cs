@@ -422,7 +422,7 @@ public class GiftLineManager : MonoBehaviour {
 			string hours = string.Empty;
 			// 3725 seconds gives minutes 62, then hours 1 with minutes 2, shown as 1:02:05. The
 			// seconds, and the minutes once hours are shown, are zero-padded.
-			int minutes = (int) (seconds / 60);
+			int minutes = seconds / 60;
 			int remainingSeconds = seconds - minutes * 60;
 			string remainingSecondsStr = remainingSeconds.ToString();
 			if (remainingSecondsStr.Length == 1) {

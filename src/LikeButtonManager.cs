@@ -24,7 +24,6 @@ public class LikeButtonManager : MonoBehaviour {
 	}
 	
 	void OnClick () {
-		string pageID = Config.FACEBOOK_PAGE_ID;
-		Application.OpenURL("https://www.facebook.com/" + (pageID));
+		Application.OpenURL("https://www.facebook.com/" + Config.FACEBOOK_PAGE_ID);
 	}
 }

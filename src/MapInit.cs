@@ -202,8 +202,8 @@ public class MapInit : MonoBehaviour
 						fm.friendData = GameController.Instance.friends[fid];
 						fm.friendAlone = true;
 						
-		                JSONObject level_json = (JSONObject)levelsJSON["levels"].list[a - 1];
-		                Vector3 newLevelPos = new Vector3((float)level_json["x"].n, (float)level_json["y"].n, 0) * _mapMulty;
+		                JSONObject level_json = levelsJSON["levels"].list[a - 1];
+		                Vector3 newLevelPos = new Vector3(level_json["x"].n, level_json["y"].n, 0) * _mapMulty;
 		                newLevelPos.z =-1;
 		                go.transform.localPosition = newLevelPos;
 					}
@@ -236,8 +236,8 @@ public class MapInit : MonoBehaviour
         // packManager.levels must hold at least ten icons, because localLevelNum goes from 0 to 9.
         for (int i = lvl; i <= lvlMax; i++){
             LevelIconManager icon = packManager.levels[localLevelNum];
-            JSONObject level_json = (JSONObject)levelsJSON["levels"].list[i - 1];
-            Vector3 newLevelPos = new Vector3((float)level_json["x"].n, (float)level_json["y"].n, 0) * _mapMulty;
+            JSONObject level_json = levelsJSON["levels"].list[i - 1];
+            Vector3 newLevelPos = new Vector3(level_json["x"].n, level_json["y"].n, 0) * _mapMulty;
 			
 			// _mapMultyInt is the map scale times 10^7 rounded, which lets an exact float scale be
 			// matched.
@@ -297,7 +297,7 @@ public class MapInit : MonoBehaviour
 		}
 		
 		if (map_tex_height < GameController.Instance.screenHeight){
-			float multy = GameController.Instance.screenHeight / (float)map_tex_height;
+			float multy = GameController.Instance.screenHeight / map_tex_height;
 			multy *= 1.2f;
 			
 			
@@ -434,7 +434,7 @@ public class MapInit : MonoBehaviour
 				height *= 1.5f;
 			}
 			if (height < GameController.Instance.screenHeight){
-				float multy = GameController.Instance.screenHeight / (float)height;
+				float multy = GameController.Instance.screenHeight / height;
 				multy *= 1.2f;
 				
 				
