@@ -227,7 +227,7 @@ public class DailyBonusDialog : DialogsParent
 
     private void AnimateCash()
     {
-        GameObject cashIcon = Instantiate(bonusCashIcon) as GameObject;
+        GameObject cashIcon = Instantiate(bonusCashIcon);
         cashIcon.transform.parent = transform;
         cashIcon.transform.localPosition = bonusCashIcon.transform.localPosition;
         // The copy sits 3 units nearer in z so it draws over the original icon.

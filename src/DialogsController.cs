@@ -85,7 +85,7 @@ public class DialogsController : MonoBehaviour {
 	public void CreateDialog(string name) {
 		for (int i=0; i<dialogs.dialogsWindows.Length; i++) {
 			if (dialogs.dialogsWindows[i].name == name) {
-				GameObject newDialog = Instantiate(dialogs.dialogsWindows[i]) as GameObject;
+				GameObject newDialog = Instantiate(dialogs.dialogsWindows[i]);
 				// Setting the parent keeps the world scale, so the local scale is reset
 				// afterwards.
 				newDialog.transform.parent = dialogs.transform;

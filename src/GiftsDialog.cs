@@ -84,7 +84,7 @@ public class GiftsDialog : DialogsParent
     {
         // A throwaway copy of the line template is added and then destroyed so the grid has a
         // child change to reposition around after a line was removed.
-        GameObject newGameObject = Instantiate(defGiftLine.gameObject) as GameObject;
+        GameObject newGameObject = Instantiate(defGiftLine.gameObject);
         newGameObject.transform.parent = grid.transform;
         newGameObject.name = "FixList";
         newGameObject.transform.localScale = Vector3.one;
@@ -291,7 +291,7 @@ public class GiftsDialog : DialogsParent
         {
             foreach (Gift gift in GiftsController.Instance.gifts)
             {
-                GameObject newGameObject = Instantiate(defGiftLine.gameObject) as GameObject;
+                GameObject newGameObject = Instantiate(defGiftLine.gameObject);
                 newGameObject.transform.parent = grid.transform;
                 newGameObject.transform.localScale = Vector3.one;
                 // New lines start at a fixed offset and are placed by the grid reposition that

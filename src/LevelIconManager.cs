@@ -157,7 +157,7 @@ public class LevelIconManager : MonoBehaviour
 		// friend found above is replaced.
 		if(UserController.Instance.isFB && UserController.Instance.currentLevel == levelID)
 		{
-			GameObject go = Instantiate(leveliconFriendPrefab) as GameObject;
+			GameObject go = Instantiate(leveliconFriendPrefab);
 			go.transform.parent = transform;
 			go.transform.localScale = Vector3.one;
 			go.transform.localPosition = new Vector3(0f, -15 * GameController.Instance.dialogsMulty, -1);
@@ -171,7 +171,7 @@ public class LevelIconManager : MonoBehaviour
 		}
 		else if(friend != null)
 		{
-			GameObject go = Instantiate(leveliconFriendPrefab) as GameObject;
+			GameObject go = Instantiate(leveliconFriendPrefab);
 			go.transform.parent = transform;
 			go.transform.localScale = Vector3.one;
 			

@@ -194,7 +194,7 @@ public class MapInit : MonoBehaviour
 						}
 					}
 					if (!string.IsNullOrEmpty(fid)){
-						GameObject go = Instantiate(this.leveliconFriendPrefab) as GameObject;
+						GameObject go = Instantiate(this.leveliconFriendPrefab);
 						go.transform.parent = levelPlaceholdersContainer;
 		                go.transform.localScale = Vector3.one;
 						

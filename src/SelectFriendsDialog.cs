@@ -192,7 +192,7 @@ public class SelectFriendsDialog : DialogsParent
 			}
 			else
 			{
-				GameObject go = GameObject.Instantiate(defFriendBox.gameObject) as GameObject;
+				GameObject go = GameObject.Instantiate(defFriendBox.gameObject);
 				go.transform.parent = grid.transform;
 				go.transform.localScale = Vector3.one;
 				go.transform.localPosition = Vector3.zero;
